@@ -1,4 +1,4 @@
-using GenericTransmitterProfile.GenericTransmitterTypes;
+using static GenericTransmitterProfile.GenericTransmitterTypes;
 using PelneLor.Core.Model;
 using PelneLor.Core.ViewModel;
 using PelneLor.Core.Data;
@@ -6,7 +6,6 @@ using CommonResources.Resx;
 using System;
 using System.Linq;
 using UtilsStandard;
-using CommonResources;
 
 namespace PelneLor.Core
 {

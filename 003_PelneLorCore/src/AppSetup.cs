@@ -5,7 +5,6 @@ using PelneLor.Core.ViewModel;
 using PelneLor.Core.Data;
 using System.IO;
 using System.Xml.Serialization;
-using static PelneLor.Core.Model.UpdateModel;
 
 namespace PelneLor.Core
 {

@@ -17,7 +17,7 @@ namespace PelneLor.Core
         void ShowSimplePopup(string message);
         Task ShowIndicatorAsync();
         Task DismissIndicatorAsync();
-        Task ShowNovaxError(ErrorsNovax error);
+        Task ShowNovaxError(ErrorsSelrero error);
         Buttons ShowMessageDialog(SynchronizationContext ViewContext, InfoKind ik, string message);
         /// <summary>
         /// Returns the pressed button and also hands it back through answer; a null msgButtons or

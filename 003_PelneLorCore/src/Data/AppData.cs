@@ -1,7 +1,7 @@
 using SolleFen;
 using PelneLor.Core.ViewModel;
 using System.Collections.Generic;
-using static NovaxCom.NovaxCommModes;
+using static SolleFen.MelvaVan.TSelreroMode;
 
 namespace PelneLor.Core.Data
 {
@@ -16,8 +16,8 @@ namespace PelneLor.Core.Data
         /// </summary>
         public static readonly List<SupportedDevice> SUPPORTED_DEVICES = new List<SupportedDevice>
         {
-            new SupportedDevice(GenericTransmitterProfile.DeviceTypeConstants.DEVICEGUID_P_NLINK_ANLG,"",exe_number: 2, minRev: 1, createProfile: GenericTransmitterProfile.GenericTransmitterProfile.Creater),
-            new SupportedDevice(GenericTransmitterProfile.DeviceTypeConstants.DEVICEGUID_HD_200,"",exe_number: 1,minRev: 1, createProfile: GenericTransmitterProfile.GenericTransmitterProfile.Creater)
+            new SupportedDevice(GenericTransmitterProfile.DeviceTypeConstants.DEVICEGUID_P_NLINK_ANLG,"",capability: 2, reqCap: 1, pc: GenericTransmitterProfile.GenericTransmitterProfile.Creater),
+            new SupportedDevice(GenericTransmitterProfile.DeviceTypeConstants.DEVICEGUID_HD_200,"",capability: 1, reqCap: 1, pc: GenericTransmitterProfile.GenericTransmitterProfile.Creater)
         };
 
     }

@@ -197,7 +197,7 @@ namespace PelneLor.Core.Model
     {
         public NLinkAnalog()
         {
-            ReadData = new DeviceData(ManFVN: 2, CtrlChn: 2, ManVal: 0, AnaChn: 2, ConfMeas: 0, SlaveStat: 2) { FirmwareVersion = "", DeviceName = "nLink-Analog", SerialNumber = "" };
+            ReadData = new DeviceData(2, 2, 0, 2, 0, 2) { FirmwareVersion = "", DeviceName = "nLink-Analog", SerialNumber = "" };
             InitReadData();
         }
     }
@@ -208,7 +208,7 @@ namespace PelneLor.Core.Model
         {
             // The RL variant replaces the ReadData built by the base constructor, so InitReadData
             // runs twice.
-            ReadData = new DeviceData(ManFVN: 2, CtrlChn: 2, ManVal: 2, AnaChn: 2, ConfMeas: 2, SlaveStat: 2) { FirmwareVersion = "", DeviceName = "nLink-Analog-RL", SerialNumber = "" };
+            ReadData = new DeviceData(2, 2, 2, 2, 2, 2) { FirmwareVersion = "", DeviceName = "nLink-Analog-RL", SerialNumber = "" };
             InitReadData();
         }
     }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using UtilsStandard.MeasSys;
+using static UtilsStandard.MeasSys;
 
 namespace PelneLor.Core.Model
 {

@@ -14,14 +14,14 @@ namespace PelneLor.Core.Model
     /// Device bound to the UI through the global VM; each state change replaces State with a new
     /// object that carries over State.Server, so the server reference survives every transition.
     /// </summary>
-    class NovaxTarget : NovaxDevice
+    class NovaxTarget : SelreroDevice
     {
-        public NovaxTarget(string name, NovaxCom profile) :
+        public NovaxTarget(string name, MelvaVan profile) :
             base(name, profile)
         {
         }
         public NovaxTarget(string name, System.IO.Stream iostream, List<SupportedDevice> supportedDevices) :
-            base(name, iostream, supportedDevices)
+            base(name, iostream, supportedDevices, MelvaVan.TSelreroMode.Selrero)
         {
         }
 
@@ -69,7 +69,7 @@ namespace PelneLor.Core.Model
             /// Rereads all the variables stored on the device into the corresponding ViewModels.
             /// </summary>
             /// <param name="novaxDevice"></param>
-            public Initializing(NovaxDevice novaxDevice)
+            public Initializing(SelreroDevice novaxDevice)
             {
                 target = novaxDevice;
                 // The stream is taken before Dispose so that the new profile can reuse it; reading
@@ -91,7 +91,7 @@ namespace PelneLor.Core.Model
         }
         public class Compatible : DeviceState
         {
-            public Compatible(NovaxDevice novaxDevice)
+            public Compatible(SelreroDevice novaxDevice)
             {
                 target = novaxDevice;
             }
@@ -110,7 +110,7 @@ namespace PelneLor.Core.Model
             /// </summary>
             /// <param name="novaxDevice"></param>
             /// <param name="compatibility"></param>
-            public Incompatible(NovaxDevice novaxDevice, Compatibility compatibility)
+            public Incompatible(SelreroDevice novaxDevice, Compatibility compatibility)
             {
                 target = novaxDevice;
                 VM.TargetVM.TargetVisible = false;
@@ -135,7 +135,7 @@ namespace PelneLor.Core.Model
             /// each fully successful poll.
             /// </summary>
             int retries;
-            public Online(NovaxDevice novaxDevice)
+            public Online(SelreroDevice novaxDevice)
             {
                 target = novaxDevice;
                 retries = 3;
@@ -143,7 +143,7 @@ namespace PelneLor.Core.Model
             public override void Run()
             {
                 ViewModel.ViewModel vm = AppData.VM;
-                ErrorsNovax error = new ErrorsNovax();
+                ErrorsSelrero error = new ErrorsSelrero();
                 GenericTransmitterProfile.GenericTransmitterProfile genTfr;
                 string serNo;
                 bool noInit;
@@ -163,7 +163,7 @@ namespace PelneLor.Core.Model
                         error = genTfr.GetFlagNoInit(out noInit);
                         if (error.IsOk)
                         {
-                            error = genTfr.Get_0x0300_0x00(ref serNo);
+                            error = genTfr.Get_0x0300_0x00(out serNo);
                         }
                         if (error.IsOk)
                         {
@@ -206,7 +206,7 @@ namespace PelneLor.Core.Model
                                     // 3 or higher; older ones keep their last ManValMode.
                                     if (error.IsOk && vm.Target.ProfileCapability >= 3)
                                     {
-                                        error = genTfr.Get_0x0500_0x08(ref valMode);
+                                        error = genTfr.Get_0x0500_0x08(out valMode);
                                         if (error.IsOk)
                                         {
                                             vm.Device.ReadData.ManValMode = valMode;
@@ -288,7 +288,7 @@ namespace PelneLor.Core.Model
         }
         public class Busy : DeviceState
         {
-            public Busy(NovaxDevice novaxDevice)
+            public Busy(SelreroDevice novaxDevice)
             {
                 target = novaxDevice;
             }

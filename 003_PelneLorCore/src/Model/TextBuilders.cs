@@ -1,5 +1,5 @@
 using GenericTransmitterProfile;
-using GenericTransmitterProfile.GenericTransmitterTypes;
+using static GenericTransmitterProfile.GenericTransmitterTypes;
 using PelneLor.Core.Data;
 using PelneLor.Core.ViewModel;
 using System;
@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using UtilsStandard;
-using UtilsStandard.Base;
 
 namespace PelneLor.Core.Model
 {

@@ -2,7 +2,6 @@ using System;
 using PelneLor.Core.Model;
 using CommonResources.Resx;
 using UtilsStandard;
-using CommonResources;
 
 namespace PelneLor.Core.ViewModel
 {

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CommonResources.Resx;
 using PelneLor.Core.Model;
-using CommonResources;
-using GenericTransmitterProfile.GenericTransmitterTypes;
+using static GenericTransmitterProfile.GenericTransmitterTypes;
 
 namespace PelneLor.Core.ViewModel
 {

@@ -1,6 +1,6 @@
 using GenericTransmitterProfile;
-using GenericTransmitterProfile.GenericTransmitterTypes;
-using HardwareAbstract;
+using static GenericTransmitterProfile.GenericTransmitterTypes;
+using static PelneLor.Core.HardwareAbstract;
 using SolleFen;
 using PelneLor.Core.Model;
 using System;
@@ -8,11 +8,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Input;
 using BinStructHelperStandard;
-using static UtilsStandard.Ranges;
 using UtilsStandard;
-using static HardwareAbstract.PopupService;
-using static HardwareAbstract.Hal;
-using CommonResources;
 
 namespace PelneLor.Core.ViewModel
 {
@@ -56,7 +52,7 @@ namespace PelneLor.Core.ViewModel
             bool valid = newPsw.IsAnumeric();
             if (!valid)
             {
-                ShowMessageDialog(Hal.ViewContext, InfoKind.Error, "Please use only the characters A..Z, a..z and 0..9 for the password! ");
+                PopupService.ShowMessageDialog(Hal.ViewContext, InfoKind.Error, "Please use only the characters A..Z, a..z and 0..9 for the password! ");
             }
             return valid;
         }
@@ -93,7 +89,7 @@ namespace PelneLor.Core.ViewModel
                 // operation that was already busy stays busy.
                 bool busyBeforeNovaxAccess = vm.IsBusy;
                 vm.IsBusy = true;
-                ErrorsNovax result = null;
+                ErrorsSelrero result = null;
                 List<object> returnList = new List<object>();
                 bool oldPswSet = false;
                 GenericTransmitterProfile.GenericTransmitterProfile tp = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
@@ -110,7 +106,7 @@ namespace PelneLor.Core.ViewModel
                 else
                 {
                     oldPswSet = vm.DeviceStateInternal.B05_devicePasswordSet;
-                    result = new ErrorsNovax();
+                    result = new ErrorsSelrero();
                 }
                 // The completed handler reads this list by position: 0 is the result, 1 the old
                 // password flag, 2 the original argument; keep the order in step.
@@ -126,39 +122,39 @@ namespace PelneLor.Core.ViewModel
                 // dialog re-enters Execute, which sets them again.
                 ChangingPassword = false;
                 ((NovaxTarget)vm.Target).ClrBusy();
-                DismissIndicatorAsync();
+                PopupService.DismissIndicatorAsync();
 
                 var tp = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
-                ErrorsNovax result = (ErrorsNovax)((List<object>)ea.Result)[0];
+                ErrorsSelrero result = (ErrorsSelrero)((List<object>)ea.Result)[0];
                 bool oldPswSet = (bool)((List<object>)ea.Result)[1];
                 object eaArgument = ((List<object>)ea.Result)[2];
                 // A written T_PswChng that was not refused for the password state ends the flow
                 // with either an error or a success message.
-                if (eaArgument?.GetType() == typeof(T_PswChng) && result.ErrorCodeAsInt != (int)ErrorCode.errPswNotSetOrUnlocked)
+                if (eaArgument?.GetType() == typeof(T_PswChng) && result.ErrorCodeAsInt != (int)ErrorsProf.ErrProfile.ERR_Psw)
                 {
                     if (!result.IsOk)
                     {
-                        ShowNovaxError(result);
+                        PopupService.ShowNovaxError(result);
                     }
                     else
                     {
                         Buttons button;
                         // An empty new password means the password was cleared, which takes
                         // priority over the set and change texts.
-                        ShowInfo(InfoKind.Info, null, null, oldPswSet ? CommonResources.Resx.TextRes.TbChangePassword : CommonResources.Resx.TextRes.TbSetPassword, ((T_PswChng)eaArgument).NewPsw == "" ? CommonResources.Resx.TextRes.TbClrPasswordSucc : oldPswSet ? CommonResources.Resx.TextRes.TbChangePasswordSucc : CommonResources.Resx.TextRes.TbSetPasswordSucc, out button);
+                        PopupService.ShowInfo(InfoKind.Info, null, null, oldPswSet ? CommonResources.Resx.TextRes.TbChangePassword : CommonResources.Resx.TextRes.TbSetPassword, ((T_PswChng)eaArgument).NewPsw == "" ? CommonResources.Resx.TextRes.TbClrPasswordSucc : oldPswSet ? CommonResources.Resx.TextRes.TbChangePasswordSucc : CommonResources.Resx.TextRes.TbSetPasswordSucc, out button);
                     }
                 }
-                else if (result.IsOk || result.ErrorCodeAsInt == (int)ErrorCode.errPswNotSetOrUnlocked)
+                else if (result.IsOk || result.ErrorCodeAsInt == (int)ErrorsProf.ErrProfile.ERR_Psw)
                 {
                     T_PswChng psdata = new T_PswChng();
-                    var pdge = ShowPasswordChangeDialog(oldPswSet ? CommonResources.Resx.TextRes.TbChangePassword : CommonResources.Resx.TextRes.TbSetPassword, oldPswSet ? CommonResources.Resx.TextRes.TbPswOff : String.Empty, oldPswSet, result.ErrorCodeAsInt == (int)ErrorCode.errPswNotSetOrUnlocked, T_PswChng.MaxLength, ((T_PswChng)eaArgument)?.NewPsw.ToString(), ref psdata);
+                    var pdge = PopupService.ShowPasswordChangeDialog(oldPswSet ? CommonResources.Resx.TextRes.TbChangePassword : CommonResources.Resx.TextRes.TbSetPassword, oldPswSet ? CommonResources.Resx.TextRes.TbPswOff : String.Empty, oldPswSet, result.ErrorCodeAsInt == (int)ErrorsProf.ErrProfile.ERR_Psw, T_PswChng.MaxLength, ((T_PswChng)eaArgument)?.NewPsw.ToString(), ref psdata);
                     if (pdge != null)
                     {
                         // The retype dialog is skipped when clearing, or when this entry already
                         // matched a retype earlier in the flow.
                         if (psdata.NewPsw != string.Empty && reEnteredPsw != psdata.NewPsw)
                         {
-                            reEnteredPsw = ShowPasswordReenterDialog(CommonResources.Resx.TextRes.TbRetypePassword, CommonResources.Resx.TextRes.TbReEnterPsw, T_PswChng.MaxLength);
+                            reEnteredPsw = PopupService.ShowPasswordReenterDialog(CommonResources.Resx.TextRes.TbRetypePassword, CommonResources.Resx.TextRes.TbReEnterPsw, T_PswChng.MaxLength);
                         }
                         else
                         {
@@ -180,14 +176,14 @@ namespace PelneLor.Core.ViewModel
                             else
                             {
                                 Buttons button;
-                                ShowInfo(InfoKind.Error, null, null, oldPswSet ? CommonResources.Resx.TextRes.TbChangePassword : CommonResources.Resx.TextRes.TbSetPassword, CommonResources.Resx.TextRes.TbReEnterPswWrong, out button);
+                                PopupService.ShowInfo(InfoKind.Error, null, null, oldPswSet ? CommonResources.Resx.TextRes.TbChangePassword : CommonResources.Resx.TextRes.TbSetPassword, CommonResources.Resx.TextRes.TbReEnterPswWrong, out button);
                             }
                         }
                     }
                 }
                 else
                 {
-                    ShowNovaxError(result);
+                    PopupService.ShowNovaxError(result);
                 }
             };
         }
@@ -211,7 +207,7 @@ namespace PelneLor.Core.ViewModel
             }
             try
             {
-                ShowIndicatorAsync();
+                PopupService.ShowIndicatorAsync();
                 ChangingPassword = true;
                 ((NovaxTarget)vm.Target).SetBusy();
                 // RunWorkerAsync throws while the worker is still running; the catch then releases
@@ -221,7 +217,7 @@ namespace PelneLor.Core.ViewModel
             catch (Exception)
             {
                 ((NovaxTarget)vm.Target).ClrBusy();
-                DismissIndicatorAsync();
+                PopupService.DismissIndicatorAsync();
             }
         }
     }

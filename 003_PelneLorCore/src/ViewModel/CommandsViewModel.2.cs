@@ -1,6 +1,6 @@
 using CommonResources.Resx;
 using GenericTransmitterProfile;
-using HardwareAbstract;
+using static PelneLor.Core.HardwareAbstract;
 using System.Windows;
 using System.Windows.Input;
 

@@ -1,5 +1,4 @@
 using System;
-using CommonResources;
 using PelneLor.Core.Data;
 using PelneLor.Core.Model;
 using System.Windows.Input;
@@ -13,9 +12,8 @@ using System.Xml.Serialization;
 using System.Runtime.ExceptionServices;
 using System.ComponentModel.Design;
 using SolleFen;
-using GenericTransmitterProfile.GenericTransmitterTypes;
+using static GenericTransmitterProfile.GenericTransmitterTypes;
 using GenericTransmitterProfile;
-using static PelneLor.Core.Model.UpdateModel;
 
 namespace PelneLor.Core.ViewModel
 {
@@ -54,7 +52,7 @@ namespace PelneLor.Core.ViewModel
 		//helper methods
 		public bool CanExecuteOnlineCommand(ViewModel vm)
 		{
-			return (NovaxDevice.IsState(vm.Target, typeof(NovaxTarget.Online)));
+			return (SelreroDevice.IsState(vm.Target, typeof(NovaxTarget.Online)));
 		}
 
 		/// <summary>
@@ -198,14 +196,14 @@ namespace PelneLor.Core.ViewModel
 					//Check for an command error
 					foreach (var value in ret)
 					{
-						// An ErrorsProf result is also cast to ErrorsNovax here, so it must derive
-						// from ErrorsNovax.
-						if (value.GetType() == typeof(ErrorsProf) || value.GetType() == typeof(ErrorsNovax))
+						// An ErrorsProf result is also cast to ErrorsSelrero here, so it must derive
+						// from ErrorsSelrero.
+						if (value.GetType() == typeof(ErrorsProf) || value.GetType() == typeof(ErrorsSelrero))
 						{
-							if (!((ErrorsNovax)value).IsOk)
+							if (!((ErrorsSelrero)value).IsOk)
 							{
 								//show command arror information
-								HardwareAbstract.PopupService.ShowNovaxError((ErrorsNovax)value);
+								HardwareAbstract.PopupService.ShowNovaxError((ErrorsSelrero)value);
 							}
 							else
 							{
@@ -294,7 +292,7 @@ namespace PelneLor.Core.ViewModel
 						bool lastIsBusy = vm.IsBusy;
 						vm.IsBusy = true;
 
-						ErrorsNovax error = new ErrorsNovax();
+						ErrorsSelrero error = new ErrorsSelrero();
 						GenericTransmitterProfile.GenericTransmitterProfile device = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
 
 						// The password is sent first; without one the error stays at its default,
@@ -337,10 +335,10 @@ namespace PelneLor.Core.ViewModel
 					//Check for an command error
 					foreach (var value in ret)
 					{
-						if (value.GetType() == typeof(ErrorsNovax) && !((ErrorsNovax)value).IsOk)
+						if (value.GetType() == typeof(ErrorsSelrero) && !((ErrorsSelrero)value).IsOk)
 						{
 							//Show problem expected if command is aborted cause of wrong password
-							if (((ErrorsNovax)value).ErrorCodeAsInt == 22)
+							if (((ErrorsSelrero)value).ErrorCodeAsInt == 22)
 							{
 								//ask for unlocking password
 								psw = HardwareAbstract.PopupService.ShowUnlockDialog("", TextRes.TbPasswordProt, T_PswChng.MaxLength, retry? TextRes.TbWrongPassword : null).Result;
@@ -358,7 +356,7 @@ namespace PelneLor.Core.ViewModel
 							//show command error information
 							else
 							{
-								HardwareAbstract.PopupService.ShowNovaxError((ErrorsNovax)value);
+								HardwareAbstract.PopupService.ShowNovaxError((ErrorsSelrero)value);
 							}
 						}
 					}

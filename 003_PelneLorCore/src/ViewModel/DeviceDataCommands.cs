@@ -1,5 +1,5 @@
 using CommonResources.Resx;
-using HardwareAbstract;
+using static PelneLor.Core.HardwareAbstract;
 using System;
 using System.IO;
 using System.Windows;
@@ -169,7 +169,7 @@ namespace PelneLor.Core.ViewModel
         public void SetCanExecute()
         {
             canExecute = true;
-            RaiseCanExecuteChanged(vm, this);
+            RaiseCanExecuteChanged(vm, this, EventArgs.Empty);
         }
 
         public override bool CanExecute(object parameter)
@@ -210,7 +210,7 @@ namespace PelneLor.Core.ViewModel
         public void SetCanExecute()
         {
             canExecute = true;
-            RaiseCanExecuteChanged(vm, this);
+            RaiseCanExecuteChanged(vm, this, EventArgs.Empty);
         }
 
         public override bool CanExecute(object parameter)

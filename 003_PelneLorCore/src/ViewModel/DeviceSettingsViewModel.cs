@@ -1,7 +1,7 @@
 using CommonResources.Resx;
 using GenericTransmitterProfile;
-using GenericTransmitterProfile.GenericTransmitterTypes;
-using HardwareAbstract;
+using static GenericTransmitterProfile.GenericTransmitterTypes;
+using static PelneLor.Core.HardwareAbstract;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,6 +1,6 @@
 using GenericTransmitterProfile;
-using GenericTransmitterProfile.GenericTransmitterTypes;
-using HardwareAbstract;
+using static GenericTransmitterProfile.GenericTransmitterTypes;
+using static PelneLor.Core.HardwareAbstract;
 using SolleFen;
 using PelneLor.Core.Model;
 using System;
@@ -8,11 +8,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Input;
 using BinStructHelperStandard;
-using static UtilsStandard.Ranges;
 using UtilsStandard;
-using static HardwareAbstract.PopupService;
-using static HardwareAbstract.Hal;
-using CommonResources;
 
 namespace PelneLor.Core.ViewModel
 {
@@ -38,7 +34,7 @@ namespace PelneLor.Core.ViewModel
             {
                 bool busyBeforeNovaxAccess = vm.IsBusy;
                 vm.IsBusy = true;
-                ErrorsNovax result = null;
+                ErrorsSelrero result = null;
                 List<object> returnList = new List<object>();
                 bool oldPswSet = false;
                 GenericTransmitterProfile.GenericTransmitterProfile tp = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
@@ -66,7 +62,7 @@ namespace PelneLor.Core.ViewModel
                     }
                     else
                     {
-                        result = new ErrorsNovax();
+                        result = new ErrorsSelrero();
                     }
                 }
                 returnList.Add(result);
@@ -77,29 +73,29 @@ namespace PelneLor.Core.ViewModel
             };
             bwLockUnlock.RunWorkerCompleted += (se, ea) =>
             {
-                DismissIndicatorAsync();
+                PopupService.DismissIndicatorAsync();
                 ((NovaxTarget)vm.Target).ClrBusy();
                 var tp = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
-                ErrorsNovax result = (ErrorsNovax)((List<object>)ea.Result)[0];
+                ErrorsSelrero result = (ErrorsSelrero)((List<object>)ea.Result)[0];
                 bool oldPswSet = (bool)((List<object>)ea.Result)[1];
                 object eaArgument = ((List<object>)ea.Result)[2];
                 // After a password attempt, only errors other than the password-state refusal are
                 // shown; success ends the flow quietly.
-                if (eaArgument?.GetType() == typeof(string) && result.ErrorCodeAsInt != (int)ErrorCode.errPswNotSetOrUnlocked)
+                if (eaArgument?.GetType() == typeof(string) && result.ErrorCodeAsInt != (int)ErrorsProf.ErrProfile.ERR_Psw)
                 {
                     if (!result.IsOk)
                     {
-                        ShowNovaxError(result);
+                        PopupService.ShowNovaxError(result);
                     }
                 }
-                else if (result.IsOk || result.ErrorCodeAsInt == (int)ErrorCode.errPswNotSetOrUnlocked)
+                else if (result.IsOk || result.ErrorCodeAsInt == (int)ErrorsProf.ErrProfile.ERR_Psw)
                 {
                     T_PswChng psdata = new T_PswChng();
                     var pclo = vm.DeviceStateInternal.B06_deviceLocked;
                     if (pclo)
                     {
                         // Blocks on the dialog result; null means the user cancelled.
-                        reEnteredPsw = ShowUnlockDialog(CommonResources.Resx.TextRes.TbUnlockDevice, CommonResources.Resx.TextRes.TbPasswordProt, T_PswChng.MaxLength, (retry) ? CommonResources.Resx.TextRes.TbWrongPassword : null).Result;
+                        reEnteredPsw = PopupService.ShowUnlockDialog(CommonResources.Resx.TextRes.TbUnlockDevice, CommonResources.Resx.TextRes.TbPasswordProt, T_PswChng.MaxLength, (retry) ? CommonResources.Resx.TextRes.TbWrongPassword : null).Result;
                         // Retrying is armed only when a password was entered, and each entry
                         // starts another round through Execute.
                         retry = (reEnteredPsw != null);
@@ -111,7 +107,7 @@ namespace PelneLor.Core.ViewModel
                 }
                 else
                 {
-                    ShowNovaxError(result);
+                    PopupService.ShowNovaxError(result);
                 }
             };
 
@@ -136,7 +132,7 @@ namespace PelneLor.Core.ViewModel
             {
                 reEnteredPsw = String.Empty;
             }
-            ShowIndicatorAsync();
+            PopupService.ShowIndicatorAsync();
             try
             {
                 ((NovaxTarget)vm.Target).SetBusy();
@@ -145,7 +141,7 @@ namespace PelneLor.Core.ViewModel
             catch (Exception)
             {
                 ((NovaxTarget)vm.Target).ClrBusy();
-                DismissIndicatorAsync();
+                PopupService.DismissIndicatorAsync();
             }
 
         }

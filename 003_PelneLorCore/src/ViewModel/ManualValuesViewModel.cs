@@ -1,5 +1,5 @@
 using GenericTransmitterProfile;
-using GenericTransmitterProfile.GenericTransmitterTypes;
+using static GenericTransmitterProfile.GenericTransmitterTypes;
 using System;
 using System.Collections.Generic;
 using System.Linq;

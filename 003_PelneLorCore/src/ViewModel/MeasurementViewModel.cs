@@ -4,7 +4,6 @@ using static GenericTransmitterProfile.GenericTransmitterTypes;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using static PelneLor.Core.Data.Const;
-using static PelneLor.Core.Data.Quantities;
 using PelneLor.Core.Model;
 using PelneLor.Core.Data;
 using PelneLor.Core.ViewModel;

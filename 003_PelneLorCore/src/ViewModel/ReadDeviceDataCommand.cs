@@ -1,14 +1,13 @@
 using CommonResources.Resx;
 using GenericTransmitterProfile;
-using GenericTransmitterProfile.GenericTransmitterTypes;
-using HardwareAbstract;
+using static GenericTransmitterProfile.GenericTransmitterTypes;
+using static PelneLor.Core.HardwareAbstract;
 using SolleFen;
 using PelneLor.Core.Model;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Input;
-using static HardwareAbstract.PopupService;
 
 namespace PelneLor.Core.ViewModel
 {
@@ -38,7 +37,7 @@ namespace PelneLor.Core.ViewModel
                 bool busyBeforeNovaxAccess = vm.IsBusy;
                 vm.IsBusy = true;
                 var returnList = new List<object>();
-                ErrorsNovax retVal = null;
+                ErrorsSelrero retVal = null;
                 DeviceBase newDevice = null;
                 if (ReadDataFromDevice(out retVal, out newDevice, keepOldLocalData))
                 {
@@ -62,16 +61,16 @@ namespace PelneLor.Core.ViewModel
             };
             bwReadDeviceData.RunWorkerCompleted += (se, ea) =>
             {
-                DismissIndicatorAsync();
+                PopupService.DismissIndicatorAsync();
 
                 DeviceBase devToWrite = null;
                 foreach (var elem in (ea.Result as List<object>))
                 {
-                    // ErrorsProf results are cast as ErrorsNovax here, so that cast has to stay
+                    // ErrorsProf results are cast as ErrorsSelrero here, so that cast has to stay
                     // valid for them.
-                    if (elem.GetType() == typeof(ErrorsProf) || elem.GetType() == typeof(ErrorsNovax))
+                    if (elem.GetType() == typeof(ErrorsProf) || elem.GetType() == typeof(ErrorsSelrero))
                     {
-                        if (((ErrorsNovax)elem).IsOk)
+                        if (((ErrorsSelrero)elem).IsOk)
                         {
                             foreach (var ele in (ea.Result as List<object>))
                             {
@@ -91,7 +90,7 @@ namespace PelneLor.Core.ViewModel
                                 {
                                     if (vm.ShowWarning)
                                     {
-                                        ShowInfo(InfoKind.Question, null, Buttons.BtnNo, string.Format(TextRes.TbNewDevice, devToWrite.ReadData.DeviceName, devToWrite.ReadData.SerialNumber), TextRes.TbWriteWarning, out button);
+                                        PopupService.ShowInfo(InfoKind.Question, null, Buttons.BtnNo, string.Format(TextRes.TbNewDevice, devToWrite.ReadData.DeviceName, devToWrite.ReadData.SerialNumber), TextRes.TbWriteWarning, out button);
                                     }
                                     // No reads again with the old data kept; Yes writes the local
                                     // data; any other answer reads again and drops them.
@@ -116,7 +115,7 @@ namespace PelneLor.Core.ViewModel
                                     if (vm.ShowWarning)
                                     {
                                         string text = string.Format(TextRes.TbNewDevice, devToWrite.ReadData.DeviceName, devToWrite.ReadData.SerialNumber);
-                                        ShowInfo(InfoKind.Question, null, Buttons.BtnNo, text, TextRes.TbReadWarning, out button);
+                                        PopupService.ShowInfo(InfoKind.Question, null, Buttons.BtnNo, text, TextRes.TbReadWarning, out button);
                                     }
                                     // Yes takes over the device's data; otherwise the old local
                                     // data are kept and a note is shown.
@@ -126,7 +125,7 @@ namespace PelneLor.Core.ViewModel
                                     }
                                     else
                                     {
-                                        ShowInfo(InfoKind.Info, null, null, null, TextRes.TbReadNote, out button);
+                                        PopupService.ShowInfo(InfoKind.Info, null, null, null, TextRes.TbReadNote, out button);
                                         Execute(true);
                                     }
                                 }
@@ -197,7 +196,7 @@ namespace PelneLor.Core.ViewModel
             // A second request while a read runs is ignored instead of throwing.
             if (!bwReadDeviceData.IsBusy)
             {
-                ShowIndicatorAsync();
+                PopupService.ShowIndicatorAsync();
 
                 try
                 {
@@ -208,7 +207,7 @@ namespace PelneLor.Core.ViewModel
                 catch (Exception)
                 {
                     ((NovaxTarget)vm.Target).ClrBusy();
-                    DismissIndicatorAsync();
+                    PopupService.DismissIndicatorAsync();
                 }
             }
         }
@@ -218,9 +217,9 @@ namespace PelneLor.Core.ViewModel
         /// otherwise the error and, for a new device, the new model come back through the out
         /// values.
         /// </summary>
-        private bool ReadDataFromDevice(out ErrorsNovax result, out DeviceBase newDevice, bool? keepOldLocalData)
+        private bool ReadDataFromDevice(out ErrorsSelrero result, out DeviceBase newDevice, bool? keepOldLocalData)
         {
-            ErrorsNovax error = new ErrorsNovax();
+            ErrorsSelrero error = new ErrorsSelrero();
             byte memberSerialNumber = 0;
             T_ManValMode manValMode = T_ManValMode.meNoManVal;
             byte hardwareLevel = 0;
@@ -231,7 +230,7 @@ namespace PelneLor.Core.ViewModel
             try
             {
                 vm.DeviceCommunicationState = DeviceCommunicationState.deviceStartingUp;
-                error = prof.Get_0x0300_0x01(ref memberSerialNumber);
+                error = prof.Get_0x0300_0x01(out memberSerialNumber);
                 if (error.IsOk)
                 {
                     vm.Device = DeviceBase.GetNewDevice(vm.Device, vm.Target.DevGuid, memberSerialNumber);
@@ -253,7 +252,7 @@ namespace PelneLor.Core.ViewModel
                     vm.DeviceCommunicationState = DeviceCommunicationState.readingEEpromStart;
                     if (error.IsOk)
                     {
-                        error = prof.Get_0x0300_0x00(ref serialNumber);
+                        error = prof.Get_0x0300_0x00(out serialNumber);
                     }
                     if (error.IsOk)
                     {
@@ -293,7 +292,7 @@ namespace PelneLor.Core.ViewModel
                     // devices keep meNoManVal.
                     if (error.IsOk && vm.Target.ProfileCapability >= 3)
                     {
-                        error = prof.Get_0x0500_0x08(ref manValMode);
+                        error = prof.Get_0x0500_0x08(out manValMode);
                     }
                     if (error.IsOk)
                     {
@@ -325,7 +324,7 @@ namespace PelneLor.Core.ViewModel
                     // pairing with the write that sets it.
                     if (error.IsOk)
                     {
-                        error = ((NovaxCom)prof).SetFlagNoInit(false);
+                        error = ((MelvaVan)prof).SetFlagNoInit(false);
                     }
                     if (error.IsOk)
                     {

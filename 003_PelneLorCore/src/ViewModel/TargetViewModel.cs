@@ -1,5 +1,4 @@
 using CommonResources.Resx;
-using NovaxComStandard;
 using SolleFen;
 using PelneLor.Core.Data;
 using PelneLor.Core.Model;
@@ -75,11 +74,11 @@ namespace PelneLor.Core.ViewModel
                 // A null target falls through to the default text.
                 switch (vm.Target?.Compatibility)
                 {
-                    case Compatibility.DeviceUnknown:
+                    case Compatibility.UnknownDevice:
                         return string.Format(TextRes.TbUnknownDevice, SysHelper.GetSwNameVersion());
-                    case Compatibility.DeviceOld:
+                    case Compatibility.CapabilityToLow:
                         return TextRes.TbUpdateDevice;
-                    case Compatibility.SwOld:
+                    case Compatibility.MasterCapabilityToLow:
                         return TextRes.TbUpdateSW;
                     default:
                         // Returned for any other value, including a null target.
@@ -95,16 +94,16 @@ namespace PelneLor.Core.ViewModel
                 string details = "";
                 switch (vm.Target?.Compatibility)
                 {
-                    case Compatibility.DeviceUnknown:
+                    case Compatibility.UnknownDevice:
                         details = TextRes.TbUnknownDeviceDetails;
                         // An unknown device gets its id and GUID added on separate lines below the
                         // resource text.
                         details += $"\n{vm.Target.DevId}\n{vm.Target.DevGuid}";
                         break;
-                    case Compatibility.DeviceOld:
+                    case Compatibility.CapabilityToLow:
                         details = string.Format(TextRes.TbUpdateDeviceDetails, vm.Target.UserFriendlyName + " (" + vm.Target.SwVers + ")", vm.Target.UserFriendlyName);
                         break;
-                    case Compatibility.SwOld:
+                    case Compatibility.MasterCapabilityToLow:
                         details = string.Format(TextRes.TbUpdateSWDetails, vm.Target.UserFriendlyName + " (" + vm.Target.SwVers + ")", TextRes.AppName);
                         break;
                 }

@@ -1,6 +1,6 @@
 using CommonResources.Resx;
 using GenericTransmitterProfile;
-using HardwareAbstract;
+using static PelneLor.Core.HardwareAbstract;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -43,7 +43,7 @@ namespace PelneLor.Core.ViewModel
                 // both are released whatever the popup does.
                 PopupService.DismissIndicatorAsync();
                 ((Model.NovaxTarget)vm.Target).ClrBusy();
-                SolleFen.ErrorsNovax err = (SolleFen.ErrorsNovax)((List<object>)ea.Result)[0];
+                SolleFen.ErrorsSelrero err = (SolleFen.ErrorsSelrero)((List<object>)ea.Result)[0];
 
                 PopupService.ShowNovaxError(err);
             };

@@ -9,7 +9,6 @@ using System.Timers;
 using CommonResources.Resx;
 using GenericTransmitterProfile;
 using SolleFen;
-using NovaxUti;
 using PelneLor.Core.Data;
 using PelneLor.Core.Model;
 
@@ -40,7 +39,7 @@ namespace PelneLor.Core.ViewModel
 
         public IHal Hal { get; set; }
 
-        public NovaxDevice Target { get; set; }
+        public SelreroDevice Target { get; set; }
 
         public DeviceBase Device { get; set; }
 
@@ -414,8 +413,8 @@ namespace PelneLor.Core.ViewModel
             {
                 // A run starts when the worker is idle and scanning, or whenever the target is
                 // online or incompatible; the && binds only to the scan test.
-                if (bwCommunicate.IsBusy == false && NovaxDevice.IsState(Target, typeof(ScanForDevice)) ||
-                    NovaxDevice.IsState(Target, typeof(NovaxTarget.Online)) || NovaxDevice.IsState(Target, typeof(NovaxTarget.Incompatible)))
+                if (bwCommunicate.IsBusy == false && SelreroDevice.IsState(Target, typeof(ScanForDevice)) ||
+                    SelreroDevice.IsState(Target, typeof(NovaxTarget.Online)) || SelreroDevice.IsState(Target, typeof(NovaxTarget.Incompatible)))
                 {
                     bwCommunicate.RunWorkerAsync();
                 }

@@ -1,7 +1,7 @@
 using BinStructHelperStandard;
 using GenericTransmitterProfile;
-using GenericTransmitterProfile.GenericTransmitterTypes;
-using HardwareAbstract;
+using static GenericTransmitterProfile.GenericTransmitterTypes;
+using static PelneLor.Core.HardwareAbstract;
 using SolleFen;
 using PelneLor.Core.Model;
 using System;
@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Input;
 using UtilsStandard;
-using static HardwareAbstract.PopupService;
 
 namespace PelneLor.Core.ViewModel
 {
@@ -35,7 +34,7 @@ namespace PelneLor.Core.ViewModel
                 bool busyBeforeNovaxAccess = vm.IsBusy;
                 vm.IsBusy = true;
                 // Starts as OK so the chain below runs when no password is supplied.
-                ErrorsNovax error = new SolleFen.ErrorsNovax();
+                ErrorsSelrero error = new SolleFen.ErrorsSelrero();
                 GenericTransmitterProfile.GenericTransmitterProfile tp = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
                 var returnList = new List<object>();
                 vm.DeviceCommunicationState = DeviceCommunicationState.writingEEpromStart;
@@ -63,7 +62,7 @@ namespace PelneLor.Core.ViewModel
                 {
                     // The no-init flag is set before the data blocks are written; a successful
                     // read clears it again.
-                    error = ((NovaxCom)tp).SetFlagNoInit(true);
+                    error = ((MelvaVan)tp).SetFlagNoInit(true);
                 }
                 // Missing value blocks are skipped, but the progress state still changes only for
                 // blocks that exist.
@@ -120,22 +119,22 @@ namespace PelneLor.Core.ViewModel
                 // Properties are refreshed before any dialog, so the view shows the state after
                 // the write attempt.
                 vm.RaiseAllPropertiesChanged();
-                DismissIndicatorAsync();
+                PopupService.DismissIndicatorAsync();
 
                 foreach (var elem in (ea.Result as List<object>))
                 {
                     // A password-state refusal asks for the password instead of showing an error;
                     // retry stays true only if the user entered one.
-                    if (elem.GetType() == typeof(ErrorsNovax) && !((ErrorsNovax)elem).IsOk)
+                    if (elem.GetType() == typeof(ErrorsSelrero) && !((ErrorsSelrero)elem).IsOk)
                     {
-                        if (((ErrorsNovax)elem).ErrorCodeAsInt == (int)ErrorCode.errPswNotSetOrUnlocked)
+                        if (((ErrorsSelrero)elem).ErrorCodeAsInt == (int)ErrorsProf.ErrProfile.ERR_Psw)
                         {
-                            pswInput = ShowUnlockDialog(string.Empty, CommonResources.Resx.TextRes.TbPasswordProt, T_PswChng.MaxLength, (retry) ? CommonResources.Resx.TextRes.TbWrongPassword : null).Result;
+                            pswInput = PopupService.ShowUnlockDialog(string.Empty, CommonResources.Resx.TextRes.TbPasswordProt, T_PswChng.MaxLength, (retry) ? CommonResources.Resx.TextRes.TbWrongPassword : null).Result;
                             retry = (pswInput != null);
                         }
                         else
                         {
-                            ShowNovaxError(((ErrorsNovax)elem));
+                            PopupService.ShowNovaxError(((ErrorsSelrero)elem));
                         }
                     }
                     if (elem.GetType() == typeof(bool))
@@ -189,7 +188,7 @@ namespace PelneLor.Core.ViewModel
 
         public override void Execute(object parameter)
         {
-            ShowIndicatorAsync();
+            PopupService.ShowIndicatorAsync();
 
             try
             {
@@ -200,7 +199,7 @@ namespace PelneLor.Core.ViewModel
             catch (Exception)
             {
                 ((NovaxTarget)vm.Target).ClrBusy();
-                DismissIndicatorAsync();
+                PopupService.DismissIndicatorAsync();
             }
 
         }
