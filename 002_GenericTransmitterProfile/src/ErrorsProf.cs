@@ -35,7 +35,8 @@ namespace GenericTransmitterProfile
             /// </summary>
             WRN_ranCorr = 0x80,
             NPR_WRN_restartPending = 0x81,
-            NPR_WRN_otherDevice = 0x82
+            NPR_WRN_otherDevice = 0x82,
+            NoProtocol
         };  // ErrProfile
         /// <summary>
         /// Returns the profile enum when the raw code is defined in ErrProfile. Otherwise it falls

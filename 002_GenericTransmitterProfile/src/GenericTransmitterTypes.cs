@@ -217,7 +217,14 @@ namespace GenericTransmitterProfile
             st_HT__XX = 0x80,
             st_T___XX = 0x81,
             st_AW__XX = 0x82,
-            st_HT__CS = 0x83
+            st_HT__CS = 0x83,
+            GT_shield,
+            NSen_H,
+            NSen_HTP,
+            NSens_DP,
+            NSens_T2,
+            Sensor_T_HT_batt,
+            Sensor_HT_CO2
         }
 
 
@@ -269,8 +276,9 @@ namespace GenericTransmitterProfile
             /// This marks the end of the list. Its value equals the number of entries before it,
             /// which is 10.
             /// </summary>
-            s_End
+            s_End,
 
+            s_slave
         }
 
 

@@ -183,11 +183,11 @@ namespace PelneLor.Core
             {}
 
             // A null value also ends here, because the string cast passes null through.
-            if ((value == null) || (((T_SlaveStat)value).SlaveStatCtrl.SensorType == T_SType.stNone))
+            if ((value == null) || (((T_SlaveStat)value).SlaveStatCtrl.SensorType == T_SType.st_None))
             {
                 return "none";
             }
-            else if (((T_SlaveStat)value).SlaveStatCtrl.SensorType == T_SType.stNn)
+            else if (((T_SlaveStat)value).SlaveStatCtrl.SensorType == T_SType.st_Unknown)
             {
                 return "unknown";
             }
@@ -211,9 +211,9 @@ namespace PelneLor.Core
             {
                 switch ((T_LockState)value)
                 {
-                    case T_LockState.lsDeviceLocked: return TextRes.TbSetPassword;
-                    case T_LockState.lsDeviceUnlocked: return TextRes.TbChangePassword;
-                    case T_LockState.lsFacUnlocked: return TextRes.TbChangePassword;
+                    case T_LockState.nolock: return TextRes.TbSetPassword;
+                    case T_LockState.locked: return TextRes.TbChangePassword;
+                    case T_LockState.unlocked: return TextRes.TbChangePassword;
                     default: return ("unknown Lockstate");
                 }
             }

@@ -155,11 +155,11 @@ namespace PelneLor.Core.Data
             Conf.DeviceQuantities.Quantities = quantitiesTmp;
 
             // Messgröße 1
-            Conf.Measurement.Measurands[0].Source = T_Source.s_H;
+            Conf.Measurement.Measurands[0].Source = T_Source.s_MeasPoint_A;
             Conf.Measurement.Measurands[0].Quantity = T_Quantity.q_RelHum;
             Conf.Measurement.Measurands[0].Unit = T_Unit.u_relHum;
             // Messgröße 2
-            Conf.Measurement.Measurands[1].Source = T_Source.s_H;
+            Conf.Measurement.Measurands[1].Source = T_Source.s_MeasPoint_A;
             Conf.Measurement.Measurands[1].Quantity = T_Quantity.q_Temperature;
             Conf.Measurement.Measurands[1].Unit = T_Unit.u_degreeC;
             // Measurands 3 and 4 exist only on devices with more than two measurands; the first
@@ -167,18 +167,18 @@ namespace PelneLor.Core.Data
             if (Conf.Measurement.Measurands.Length > 2)
             {
                 // Messgröße 3
-                Conf.Measurement.Measurands[2].Source = T_Source.s_unknown;
+                Conf.Measurement.Measurands[2].Source = T_Source.s_none;
                 Conf.Measurement.Measurands[2].Quantity = T_Quantity.q_RelHum;
                 Conf.Measurement.Measurands[2].Unit = T_Unit.u_relHum;
                 // Messgröße 4
-                Conf.Measurement.Measurands[3].Source = T_Source.s_unknown;
+                Conf.Measurement.Measurands[3].Source = T_Source.s_none;
                 Conf.Measurement.Measurands[3].Quantity = T_Quantity.q_Temperature;
                 Conf.Measurement.Measurands[3].Unit = T_Unit.u_degreeC;
             }
             // Default reference pressure in hPa for the humidity calculations.
             Conf.Measurement.AbsPressC = 1013.25;
 
-            Conf.Analout.Signal = T_aOutSignal.signal_420mA;
+            Conf.Analout.Signal = T_aOutSignal.AOS_4_20mA;
             for (int i = 0; i < Conf.Analout.Ch.Length; i++)
             {
                 // Each analog output defaults to the measurand with the same index.
@@ -489,12 +489,12 @@ namespace PelneLor.Core.Data
 
             switch (Conf.Analout.Signal)
             {
-                case T_aOutSignal.signal_020mA:
-                case T_aOutSignal.signal_420mA:
+                case T_aOutSignal.AOS_0_20mA:
+                case T_aOutSignal.AOS_4_20mA:
                     txt = Unit_ao_iout;
                     break;
-                case T_aOutSignal.signal_010V:
-                case T_aOutSignal.signal_210V:
+                case T_aOutSignal.AOS_0_10V:
+                case T_aOutSignal.AOS_2_10V:
                     txt = Unit_ao_uout;
                     break;
             }
@@ -508,8 +508,8 @@ namespace PelneLor.Core.Data
 
             switch (Conf.Analout.Signal)
             {
-                case T_aOutSignal.signal_020mA:
-                case T_aOutSignal.signal_420mA:
+                case T_aOutSignal.AOS_0_20mA:
+                case T_aOutSignal.AOS_4_20mA:
                     // For current outputs the stored value is half the displayed one; for example
                     // a stored 1.0 shows as 2.0, while voltage outputs show the stored value
                     // unchanged.
@@ -523,8 +523,8 @@ namespace PelneLor.Core.Data
         {
             switch (Conf.Analout.Signal)
             {
-                case T_aOutSignal.signal_020mA:
-                case T_aOutSignal.signal_420mA:
+                case T_aOutSignal.AOS_0_20mA:
+                case T_aOutSignal.AOS_4_20mA:
                     // Halved so the stored value keeps the same scale GetOnFail doubles back for
                     // current outputs.
                     value /= 2;
@@ -546,12 +546,12 @@ namespace PelneLor.Core.Data
             INSens NSensTmp = null;
 
             if (source == T_Source.s_slave)
-                source = T_Source.s_A;
+                source = T_Source.s_MeasPoint_B;
 
-            if (source == T_Source.s_H || source == T_Source.s_A || source == T_Source.s_B || source == T_Source.s_aux)
+            if (source == T_Source.s_MeasPoint_A || source == T_Source.s_MeasPoint_B || source == T_Source.s_MeasPoint_C || source == T_Source.s_MeasPoint_D)
             {
 
-                // Sources s_H, s_A, s_B and s_aux map to slave slots 0 to 3, so the enum values of
+                // Sources s_MeasPoint_A to s_MeasPoint_D map to slave slots 0 to 3, so the enum values of
                 // these sources must start at 1 and stay contiguous.
                 var slaveStat = SlaveStatesAll.SlaveStatAll[(byte)(source - 1)]?.SlaveStatCtrl;
                 //if inputs are neigther GT_shield nor NSen_HT: return untouched list
@@ -563,20 +563,20 @@ namespace PelneLor.Core.Data
                         // 20-entry array.
                         asList = new List<T_Quantity>(Conf.DeviceQuantities.Quantities);
                         break;
-                    case T_SType.NSen_T:
+                    case T_SType.st_T___XX:
                     case T_SType.NSen_H:
-                    case T_SType.NSen_HT:
+                    case T_SType.st_HT__XX:
                     case T_SType.NSen_HTP:
                         if (slaveStat.Assigned)
                         {
                             //if sensor is assigned, check sensor->allowed quantities
                             switch (slaveSensorType)
                             {
-                                case T_SType.NSen_T:
+                                case T_SType.st_T___XX:
                                     NSensTmp = (INSens)Const.KnownNSenses.OfType<NSens_T>().First();
                                     break;
                                 case T_SType.NSen_H:
-                                case T_SType.NSen_HT:
+                                case T_SType.st_HT__XX:
                                 case T_SType.NSen_HTP:
                                     NSensTmp = (INSens)Const.KnownNSenses.OfType<NSens_HT>().First();
                                     break;
@@ -695,21 +695,21 @@ namespace PelneLor.Core.Data
         {
             List<T_Unit> asList = new List<T_Unit>();
             if (source == T_Source.s_slave)
-                source = T_Source.s_A;
+                source = T_Source.s_MeasPoint_B;
 
 
-            if (source == T_Source.s_H || source == T_Source.s_A || source == T_Source.s_B || source == T_Source.s_aux)
+            if (source == T_Source.s_MeasPoint_A || source == T_Source.s_MeasPoint_B || source == T_Source.s_MeasPoint_C || source == T_Source.s_MeasPoint_D)
             {
                 var slaveStat = SlaveStatesAll.SlaveStatAll[(byte)(source - 1)].SlaveStatCtrl;
                 switch (slaveStat.SensorType)
                 {
                     case T_SType.NSen_H:
-                    case T_SType.NSen_HT:
+                    case T_SType.st_HT__XX:
                     case T_SType.NSen_HTP:
                         if (slaveStat.Assigned)
                             asList = ((INSens)Const.KnownNSenses.OfType<NSens_HT>().First()).AllowedUnits;
                         break;
-                    case T_SType.NSen_T:
+                    case T_SType.st_T___XX:
                         if (slaveStat.Assigned)
                             asList = ((INSens)Const.KnownNSenses.OfType<NSens_T>().First()).AllowedUnits;
                         break;
@@ -756,13 +756,13 @@ namespace PelneLor.Core.Data
         {
             switch (param)
             {
-                case T_CtrlRngParameter.CtrlRngP_SetPoint:
+                case T_CtrlRngParameter.crp_setpoint:
                     return CtrlValStorage.CtrlStorage[channel].Setpoint;
-                case T_CtrlRngParameter.CtrlRngP_ThreshL:
+                case T_CtrlRngParameter.crp_threshL:
                     return CtrlValStorage.CtrlStorage[channel].ThreshL;
-                case T_CtrlRngParameter.CtrlRngP_ThreshH:
+                case T_CtrlRngParameter.crp_threshH:
                     return CtrlValStorage.CtrlStorage[channel].ThreshH;
-                case T_CtrlRngParameter.CtrlRngP_Hyst:
+                case T_CtrlRngParameter.crp_hyst:
                     return CtrlValStorage.CtrlStorage[channel].Hyst;
             }
 
@@ -775,16 +775,16 @@ namespace PelneLor.Core.Data
         {
             switch (param)
             {
-                case T_CtrlRngParameter.CtrlRngP_SetPoint:
+                case T_CtrlRngParameter.crp_setpoint:
                     CtrlValStorage.CtrlStorage[channel].Setpoint = value;
                     break;
-                case T_CtrlRngParameter.CtrlRngP_ThreshL:
+                case T_CtrlRngParameter.crp_threshL:
                     CtrlValStorage.CtrlStorage[channel].ThreshL = value;
                     break;
-                case T_CtrlRngParameter.CtrlRngP_ThreshH:
+                case T_CtrlRngParameter.crp_threshH:
                     CtrlValStorage.CtrlStorage[channel].ThreshH = value;
                     break;
-                case T_CtrlRngParameter.CtrlRngP_Hyst:
+                case T_CtrlRngParameter.crp_hyst:
                     CtrlValStorage.CtrlStorage[channel].Hyst = value;
                     break;
             }
@@ -796,7 +796,7 @@ namespace PelneLor.Core.Data
             float[] tmp = GetCtrlArr(channel, param);
             // Only the hysteresis is a span, so only it uses difference conversion; setpoint and
             // thresholds are absolute values.
-            return GetMeasurandValEx(source, ref tmp, param == T_CtrlRngParameter.CtrlRngP_Hyst);
+            return GetMeasurandValEx(source, ref tmp, param == T_CtrlRngParameter.crp_hyst);
         }
 
         public void SetCtrlVal(double value, int channel, T_CtrlRngParameter param)
@@ -805,7 +805,7 @@ namespace PelneLor.Core.Data
             T_Measurand source = GetCtrlRngSource(channel);
             // Must stay symmetric with GetCtrlVal, using difference conversion only for the
             // hysteresis.
-            SetMeasurandValEx(value, source, ref tmp, param == T_CtrlRngParameter.CtrlRngP_Hyst);
+            SetMeasurandValEx(value, source, ref tmp, param == T_CtrlRngParameter.crp_hyst);
             // The array is written back through SetCtrlArr so the setter of the storage sees the
             // change.
             SetCtrlArr(tmp, channel, param);

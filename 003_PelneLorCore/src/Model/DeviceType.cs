@@ -187,7 +187,7 @@ namespace PelneLor.Core.Model
             if (sensor == null) { return false; }
 
             // Sensor types ordered at or above the T sensor type count as known.
-            return sensor.SlaveStatCtrl.SensorType >= GenericTransmitterProfile.GenericTransmitterTypes.T_SlaveSensorTypes.SLAVESENSORTYPE_TSENS;
+            return sensor.SlaveStatCtrl.SensorType >= GenericTransmitterProfile.GenericTransmitterTypes.T_SType.st_T___XX;
         }
         #endregion //Methods
     }

@@ -396,7 +396,7 @@ namespace PelneLor.Core.Model
                     var v = Device.ReadData.SlaveStatesAll.SlaveStatAll[i].SlaveStatCtrl.SensorType;
                     switch (v)
                     {
-                        case T_SType.NSens_T:
+                        case T_SType.st_T___XX:
                             if(_info.Errors.SensorError[i].B04_unknown)
                             {
                                 sb1[line++] = TXT_SENSERRORS[5];
@@ -409,10 +409,10 @@ namespace PelneLor.Core.Model
                                 sb1[line++] = TXT_SENSERRORS[1];
                             }
                             break;
-                        case T_SType.NSens_H:
+                        case T_SType.NSen_H:
                         case T_SType.NSens_T2:
                         case T_SType.NSens_DP:
-                        case T_SType.NSens_HT:
+                        case T_SType.st_HT__XX:
                             {
                                 
                                 
@@ -489,10 +489,10 @@ namespace PelneLor.Core.Model
                         T_Source ss = Device.ReadData.Conf.Measurement.Measurands[j].Source;
                         switch (ss)
                         {
-                            case T_Source.MeasPntA:
-                            case T_Source.MeasPntB:
-                            case T_Source.MeasPntC:
-                            case T_Source.MeasPntD:
+                            case T_Source.s_MeasPoint_A:
+                            case T_Source.s_MeasPoint_B:
+                            case T_Source.s_MeasPoint_C:
+                            case T_Source.s_MeasPoint_D:
                                 // Measurement points A–D map to sensor index 0–3, since the source
                                 // enum starts its points at 1 after None.
                                 i = (byte)((int)ss - 1);
@@ -513,7 +513,7 @@ namespace PelneLor.Core.Model
                                 }
 
                                 break;
-                            case T_Source.MeasPntDiffChoice:
+                            case T_Source.s_MeasPoint_B_A:
                                 if (_info.Errors.KonfErrorChannel[j].B00_noSensAssgnd)
                                 {
                                     sb1[line++] = TXT_KONFERR[5];
@@ -527,7 +527,7 @@ namespace PelneLor.Core.Model
                                         if (!this.Device.ReadData.SlaveStatesAll.SlaveStatAll[l].SlaveStatCtrl.Assigned)
                                         {
                                             sb1[line] = TXT_DASH + TXT_letters[l];
-                                            sb1[line] += TXT_MEASSOURCE[(int)(byte)T_Source.MeasPntNone];
+                                            sb1[line] += TXT_MEASSOURCE[(int)(byte)T_Source.s_none];
                                             if (l == 0) line++;
                                         }
                                     }
@@ -567,17 +567,17 @@ namespace PelneLor.Core.Model
                                 sb1[line++] = TXT_KONFERR[7];
                                 switch (sss)
                                 {
-                                    case T_ChannelLink.CR1:
-                                    case T_ChannelLink.CR2:
-                                    case T_ChannelLink.CR3:
-                                    case T_ChannelLink.CR4:
+                                    case T_ChannelLink.CL_CTRL0:
+                                    case T_ChannelLink.CL_CTRL1:
+                                    case T_ChannelLink.CL_CTRL2:
+                                    case T_ChannelLink.CL_CTRL3:
                                         for (int l = 0; l < this.Device.ReadData.Conf.Measurement.Measurands.Length; l++)
                                         {
                                             // CR1–CR4 map to measurand index 0–3. Only that one
                                             // channel is checked for a missing source.
                                             if (((byte)((int)sss - 1)) == l)
                                             {
-                                                if (this.Device.ReadData.Conf.Measurement.Measurands[l].Source == T_Source.MeasPntNone)
+                                                if (this.Device.ReadData.Conf.Measurement.Measurands[l].Source == T_Source.s_none)
                                                 {
                                                     sb1[line] = TXT_DASH + TXT_numb[l] + TXT_MEASSOURCE[0];
                                                     // num4 is the line count, 8. The line stops
@@ -588,18 +588,18 @@ namespace PelneLor.Core.Model
                                             }
                                         }
                                         break;
-                                    case T_ChannelLink.CR1and2:
-                                    case T_ChannelLink.CR1or2:
-                                    case T_ChannelLink.CR3and4:
-                                    case T_ChannelLink.CR3or4:
+                                    case T_ChannelLink.CL_CTRL0AND1:
+                                    case T_ChannelLink.CL_CTRL0OR1:
+                                    case T_ChannelLink.CL_CTRL2AND3:
+                                    case T_ChannelLink.CL_CTRL2OR3:
                                         for (int l = 0; l < this.Device.ReadData.Conf.Measurement.Measurands.Length; l++)
                                         {
                                             // The combined links cover channels 1 and 2, or 3 and
                                             // 4. Each channel without a source is listed.
-                                            if ((((sss == T_ChannelLink.CR1and2) || (sss == T_ChannelLink.CR1or2)) && ((l == 0) || (l == 1))) ||
-                                                (((sss == T_ChannelLink.CR3and4) || (sss == T_ChannelLink.CR3or4)) && ((l == 2) || (l == 3))))
+                                            if ((((sss == T_ChannelLink.CL_CTRL0AND1) || (sss == T_ChannelLink.CL_CTRL0OR1)) && ((l == 0) || (l == 1))) ||
+                                                (((sss == T_ChannelLink.CL_CTRL2AND3) || (sss == T_ChannelLink.CL_CTRL2OR3)) && ((l == 2) || (l == 3))))
                                             {
-                                                if (this.Device.ReadData.Conf.Measurement.Measurands[l].Source == T_Source.MeasPntNone)
+                                                if (this.Device.ReadData.Conf.Measurement.Measurands[l].Source == T_Source.s_none)
                                                 {
                                                     sb1[line] = TXT_DASH + TXT_numb[l] + TXT_MEASSOURCE[0];
                                                     if (line < num4) line++;
@@ -693,7 +693,7 @@ namespace PelneLor.Core.Model
                     {
                         if (num == 0 ? _info.Overrides.OverrideOn.B04_ovr_rel_1 : _info.Overrides.OverrideOn.B05_ovr_rel_2)
                         {
-                            var relay = T_RelOver.None;
+                            var relay = T_RelOver.RO_AUT;
                             // relay is fixed at None, so the condition below is false and no relay
                             // line is added.
                             String s5 = String.Format(TXT_RELOVER[(int)relay], 10);

@@ -31,8 +31,8 @@ namespace PelneLor.Core.ViewModel
         {
             get
             {
-                if((Device.ReadData.Conf.Analout.Signal == GenericTransmitterProfile.GenericTransmitterTypes.T_aOutSignal.sig0_20mA)
-                    || (Device.ReadData.Conf.Analout.Signal == GenericTransmitterProfile.GenericTransmitterTypes.T_aOutSignal.sig4_20mA))
+                if((Device.ReadData.Conf.Analout.Signal == GenericTransmitterProfile.GenericTransmitterTypes.T_aOutSignal.AOS_0_20mA)
+                    || (Device.ReadData.Conf.Analout.Signal == GenericTransmitterProfile.GenericTransmitterTypes.T_aOutSignal.AOS_4_20mA))
                 {
                     // Current signals are scaled by 1000, so a stored 0.012 shows as 12.
                     return Device.ReadData.AOutVals.AoutVals[Channelnumber] * 1000.0f;
@@ -83,7 +83,7 @@ namespace PelneLor.Core.ViewModel
             get
             {
                 // A source at or below None has no sensor, so no error flags apply.
-                if (Device.ReadData.Conf.Measurement.Measurands[Channelnumber].Source <= GenericTransmitterProfile.GenericTransmitterTypes.T_Source.None)
+                if (Device.ReadData.Conf.Measurement.Measurands[Channelnumber].Source <= GenericTransmitterProfile.GenericTransmitterTypes.T_Source.s_none)
                 {
                     return 0;
                 }
@@ -98,7 +98,7 @@ namespace PelneLor.Core.ViewModel
         {
             get
             {
-                if (Device.ReadData.Conf.Measurement.Measurands[Channelnumber].Source <= GenericTransmitterProfile.GenericTransmitterTypes.T_Source.None)
+                if (Device.ReadData.Conf.Measurement.Measurands[Channelnumber].Source <= GenericTransmitterProfile.GenericTransmitterTypes.T_Source.s_none)
                 {
                     return 0;
                 }
@@ -113,7 +113,7 @@ namespace PelneLor.Core.ViewModel
         {
             get
             {
-                if (Device.ReadData.Conf.Measurement.Measurands[Channelnumber].Source <= GenericTransmitterProfile.GenericTransmitterTypes.T_Source.None)
+                if (Device.ReadData.Conf.Measurement.Measurands[Channelnumber].Source <= GenericTransmitterProfile.GenericTransmitterTypes.T_Source.s_none)
                 {
                     return 0;
                 }
@@ -128,7 +128,7 @@ namespace PelneLor.Core.ViewModel
         {
             get
             {
-                if (Device.ReadData.Conf.Measurement.Measurands[Channelnumber].Source <= GenericTransmitterProfile.GenericTransmitterTypes.T_Source.None)
+                if (Device.ReadData.Conf.Measurement.Measurands[Channelnumber].Source <= GenericTransmitterProfile.GenericTransmitterTypes.T_Source.s_none)
                 {
                     return 0;
                 }
@@ -140,7 +140,7 @@ namespace PelneLor.Core.ViewModel
         {
             get
             {
-                if (Device.ReadData.Conf.Measurement.Measurands[Channelnumber].Source <= GenericTransmitterProfile.GenericTransmitterTypes.T_Source.None)
+                if (Device.ReadData.Conf.Measurement.Measurands[Channelnumber].Source <= GenericTransmitterProfile.GenericTransmitterTypes.T_Source.s_none)
                 {
                     return 0;
                 }
@@ -164,7 +164,7 @@ namespace PelneLor.Core.ViewModel
             {
                 // The assigned check runs only when a sensor source exists, because of the short
                 // circuit; an unassigned slot gives an empty string.
-                if ((Device.ReadData.Conf.Measurement.Measurands[Channelnumber].Source <= GenericTransmitterProfile.GenericTransmitterTypes.T_Source.None)
+                if ((Device.ReadData.Conf.Measurement.Measurands[Channelnumber].Source <= GenericTransmitterProfile.GenericTransmitterTypes.T_Source.s_none)
                     || (Device.ReadData.SlaveStatesAll.SlaveStatAll[(int)Device.ReadData.Conf.Measurement.Measurands[Channelnumber].Source - 1].SlaveStatCtrl.Assigned == false))
                 {
                     return (string.Empty);

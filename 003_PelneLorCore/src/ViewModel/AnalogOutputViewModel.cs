@@ -78,7 +78,7 @@ namespace PelneLor.Core.ViewModel
             {
                 // The output's source picks a measurand, and the output counts as assigned when
                 // that measurand has a sensor source.
-                return((Device.LocalData.Conf.Measurement.Measurands[(int)Device.LocalData.GetAnOutSource(Channelnumber)].Source) != T_Source.None);
+                return((Device.LocalData.Conf.Measurement.Measurands[(int)Device.LocalData.GetAnOutSource(Channelnumber)].Source) != T_Source.s_none);
             }
         }
     }

@@ -263,15 +263,15 @@ namespace PelneLor.Core.ViewModel
 			//Show safety warning
 			if ((parameter == null) || (parameter.GetType() != typeof(string)))
 			{
-                if ((vm.Device.LocalData.ManValMode == T_ManValMode.manStandard)
-                    || (vm.Device.LocalData.ManValMode == T_ManValMode.manSameAsNextRestart))
+                if ((vm.Device.LocalData.ManValMode == T_ManValMode.MV_YES)
+                    || (vm.Device.LocalData.ManValMode == T_ManValMode.MV_YESTimeOut))
                 {
                     HardwareAbstract.PopupService.ShowInfo(InfoKind.Warning, MessageBoxButton.OKCancel, Buttons.BtnCancel, 
                         "Safety Warning!", "Take care your installation does not heading a hazardous condition!", out button);
                 }
 
 				// The second prompt appears only for standard mode, after the first was confirmed.
-				if ((button == Buttons.BtnOk) && (vm.Device.LocalData.ManValMode == T_ManValMode.manStandard))
+				if ((button == Buttons.BtnOk) && (vm.Device.LocalData.ManValMode == T_ManValMode.MV_YES))
                 {
                     HardwareAbstract.PopupService.ShowInfo(InfoKind.Warning, MessageBoxButton.OKCancel, Buttons.BtnCancel, 
                         "Activate Manual Values?", "This will affect all outputs until the next restart of the device!", out button);        

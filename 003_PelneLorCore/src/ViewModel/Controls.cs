@@ -50,40 +50,40 @@ namespace PelneLor.Core.ViewModel
 
         public double Setpoint
         {
-            get { return Device.LocalData.GetCtrlVal(Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.Setpoint); }
+            get { return Device.LocalData.GetCtrlVal(Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.crp_setpoint); }
             set
             {
-                Device.LocalData.SetCtrlVal(value, Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.Setpoint);
+                Device.LocalData.SetCtrlVal(value, Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.crp_setpoint);
                 RaisePropertyChanged("Setpoint");
             }
         }
 
         public double ThreshH
         {
-            get { return Device.LocalData.GetCtrlVal(Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.ThreshHi); }
+            get { return Device.LocalData.GetCtrlVal(Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.crp_threshH); }
             set
             {
-                Device.LocalData.SetCtrlVal(value, Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.ThreshHi);
+                Device.LocalData.SetCtrlVal(value, Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.crp_threshH);
                 RaisePropertyChanged("ThreshH");
             }
         }
 
         public double ThreshL
         {
-            get { return Device.LocalData.GetCtrlVal(Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.ThreshLo); }
+            get { return Device.LocalData.GetCtrlVal(Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.crp_threshL); }
             set
             {
-                Device.LocalData.SetCtrlVal(value, Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.ThreshLo);
+                Device.LocalData.SetCtrlVal(value, Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.crp_threshL);
                 RaisePropertyChanged("ThreshL");
             }
         }
 
         public double Hyst
         {
-            get { return Device.LocalData.GetCtrlVal(Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.Hyst); }
+            get { return Device.LocalData.GetCtrlVal(Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.crp_hyst); }
             set
             {
-                Device.LocalData.SetCtrlVal(value, Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.Hyst);
+                Device.LocalData.SetCtrlVal(value, Channelnumber, GenericTransmitterTypes.T_CtrlRngParameter.crp_hyst);
                 RaisePropertyChanged("Hyst");
             }
         }
@@ -97,12 +97,12 @@ namespace PelneLor.Core.ViewModel
         {
             // Looks up the measurand chosen as this channel's source and reports whether that
             // measurand is in use.
-            get { return Device.LocalData.Conf.Measurement.Measurands[Convert.ToInt32(Device.LocalData.GetCtrlRngSource(Channelnumber))].Source != GenericTransmitterTypes.T_Source.NotUsed; }
+            get { return Device.LocalData.Conf.Measurement.Measurands[Convert.ToInt32(Device.LocalData.GetCtrlRngSource(Channelnumber))].Source != GenericTransmitterTypes.T_Source.s_none; }
         }
 
         public bool IsControlEdit
         {
-            get { return Device.LocalData.Conf.Ctrl.Ch[Channelnumber].Mode == GenericTransmitterTypes.T_ControlMode.Control; }
+            get { return Device.LocalData.Conf.Ctrl.Ch[Channelnumber].Mode == GenericTransmitterTypes.T_ControlMode.CM_Con; }
         }
 
     }

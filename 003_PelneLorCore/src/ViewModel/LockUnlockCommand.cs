@@ -124,7 +124,7 @@ namespace PelneLor.Core.ViewModel
         {
             // Disabled while the lock state reports no change, as well as when the device is
             // offline.
-            return vm.DeviceStateInternal.LockState != T_LockState.LsNoChg && this.CanExecuteOnlineCommand(vm);
+            return vm.DeviceStateInternal.LockState != T_LockState.nolock && this.CanExecuteOnlineCommand(vm);
         }
         public override void Execute(object parameter)
         {

@@ -50,7 +50,7 @@ namespace PelneLor.Core.ViewModel
         public bool IsAssigned
         {
             // Assumes the measurand's numeric value is also its index in the measurands array.
-            get { return Device.LocalData.Conf.Measurement.Measurands[Convert.ToInt32(Measurand)].Source != GenericTransmitterTypes.T_Source.NotUsed; }
+            get { return Device.LocalData.Conf.Measurement.Measurands[Convert.ToInt32(Measurand)].Source != GenericTransmitterTypes.T_Source.s_none; }
         }
     }
 

@@ -92,7 +92,7 @@ namespace PelneLor.Core.ViewModel
 
         public bool IsAssigned
         {
-            get { return Device.LocalData.Conf.Measurement.Measurands[Channelnumber].Source != GenericTransmitterTypes.T_Source.NotUsed; }
+            get { return Device.LocalData.Conf.Measurement.Measurands[Channelnumber].Source != GenericTransmitterTypes.T_Source.s_none; }
         }
 
         public MeasurementChannelViewModel(Model.DeviceBase Device, int channelNumber)
@@ -105,7 +105,7 @@ namespace PelneLor.Core.ViewModel
             SourceOptions = new List<GenericTransmitterTypes.T_Source>();
             // NotUsed comes first, then sources 1..n, one per measurand; with 3 measurands the
             // options are NotUsed, 1, 2, 3.
-            SourceOptions.Add(GenericTransmitterTypes.T_Source.NotUsed);
+            SourceOptions.Add(GenericTransmitterTypes.T_Source.s_none);
             for (int i = 0; i < Device.LocalData.Conf.Measurement.Measurands.Length; i++)
             {
                 SourceOptions.Add((GenericTransmitterTypes.T_Source)Convert.ToByte(i + 1));

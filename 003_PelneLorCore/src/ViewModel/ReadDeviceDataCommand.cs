@@ -221,7 +221,7 @@ namespace PelneLor.Core.ViewModel
         {
             ErrorsSelrero error = new ErrorsSelrero();
             byte memberSerialNumber = 0;
-            T_ManValMode manValMode = T_ManValMode.meNoManVal;
+            T_ManValMode manValMode = T_ManValMode.MV_NO;
             byte hardwareLevel = 0;
             string serialNumber = "";
             GenericTransmitterProfile.GenericTransmitterProfile prof = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;

@@ -24,7 +24,7 @@ namespace PelneLor.Core.ViewModel
                 var slaveState = Device.ReadData.SlaveStatesAll.SlaveStatAll[MeaspointNumber];
                 // Offline sensors show an empty version; online ones show the version and the
                 // capability padded to three digits, e.g. 7 becomes "C007".
-                if (slaveState.SlaveStatCtrl.Online != T_BC_MEMBER_ST.online)
+                if (slaveState.SlaveStatCtrl.Online != T_BC_MEMBER_ST.DevOnline)
                     return "";
                 else
                     return $"{slaveState.SwVers} C{slaveState.CapabilityS:d3}";
@@ -59,7 +59,7 @@ namespace PelneLor.Core.ViewModel
             T_Unit un = 0;
             switch (Device.ReadData.SlaveStatesAll.SlaveStatAll[measpoint].SlaveStatCtrl.SensorType)
             {
-                case T_SType.Sensor_T_HT:
+                case T_SType.st_HT__XX:
                 case T_SType.Sensor_T_HT_batt:
                     sens = Const.KnownNSenses.OfType<NSens_HT>().First();
                     break;
@@ -72,7 +72,7 @@ namespace PelneLor.Core.ViewModel
                         i = sens.MeasuredQuantities.Count;
                     }
                     break;
-                case T_SType.Sensor_T:
+                case T_SType.st_T___XX:
                     sens = Const.KnownNSenses.OfType<NSens_T>().First();
                     break;
             }
