@@ -8,6 +8,25 @@ namespace BinStructHelperStandard
     {
         public T Value { get; set; }
 
+        ValueRange range;
+
+        /// <summary>
+        /// Bounds that callers keep with the value (not applied here); by default the whole range of T.
+        /// </summary>
+        public ValueRange Range => range ?? (range = new ValueRange());
+
+        public class ValueRange
+        {
+            public T MinVal { get; set; } = Bound("MinValue");
+            public T MaxVal { get; set; } = Bound("MaxValue");
+
+            static T Bound(string name)
+            {
+                var field = typeof(T).GetField(name);
+                return field == null ? default(T) : (T)field.GetValue(null);
+            }
+        }
+
         static Type StoredType => typeof(T).IsEnum ? Enum.GetUnderlyingType(typeof(T)) : typeof(T);
 
         public int ByteBuffSize
