@@ -25,5 +25,16 @@ namespace UtilsStandard
         }
 
         public static string StringFromByteArr(byte[] buff, int maxLen, Encoding enc) => StringASCIIFromByteArr(buff, 0, maxLen, enc);
+
+        /// <summary>True for the digits 0..9.</summary>
+        public static bool IsNumeric(char c) => c >= '0' && c <= '9';
+
+        /// <summary>True when every character is one of A..Z, a..z, 0..9.</summary>
+        public static bool IsAnumeric(this string s)
+        {
+            foreach (char c in s)
+                if (!IsNumeric(c) && (c < 'A' || c > 'Z') && (c < 'a' || c > 'z')) return false;
+            return true;
+        }
     }
 }
