@@ -1,6 +1,6 @@
 using System;
-using GenericTransmitterTypes;
-using UtilsStandard.MeasSys;
+using static GenericTransmitterProfile.GenericTransmitterTypes;
+using static UtilsStandard.MeasSys;
 
 namespace GenericTransmitterProfile
 {
@@ -40,17 +40,9 @@ namespace GenericTransmitterProfile
             };
 
             /// <summary>
-            /// Edit limits taken from the Default counts. MaxNumberQuantities uses MaxQuantities
-            /// (20), not the 8 quantities defined in DeviceQuantities.
+            /// Edit limits, one per unit (indexed by T_Unit).
             /// </summary>
-            public static readonly T_EditLimits TEditLimits = new T_EditLimits()
-            {
-                MaxNumberMeasurands = Default.NumberMeasurands,
-                MaxNumberQuantities = DeviceTypeConstants.MaxQuantities,
-                MaxNumberAiChannels = Default.NumberAnalChannels,
-                MaxNumberCtrlChannels = Default.NumberCtrlChannels,
-                MaxNumberRelays = Default.NumberRelays
-            };
+            public static readonly T_EditLimits TEditLimits = new T_EditLimits();
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 #region using Directives
 using BinStructHelperStandard;
 using GenericTransmitterProfile;
-using GenericTransmitterTypes;
+using static GenericTransmitterProfile.GenericTransmitterTypes;
 using SolleFen;
 using System;
 using System.Runtime.CompilerServices;
@@ -13,7 +13,7 @@ namespace GenericTransmitterProfile
     /// <summary>
     /// Klasse für das Gerätekommunikationsprofil GenericTransmitter
     /// </summary>
-    public class GenericTransmitterProfile : SelreroCom
+    public class GenericTransmitterProfile : MelvaVan
     {
         #region Constants
         const Int32 Timeout_0x0700 = 2000;
@@ -23,7 +23,7 @@ namespace GenericTransmitterProfile
         /// Factory using code page 1252 for string fields, the same encoding that Set_0x0500_0x01
         /// hardcodes for the username.
         /// </summary>
-        public static SelreroCom Creater(System.IO.Stream iostream)
+        public static MelvaVan Creater(System.IO.Stream iostream)
         {
             return new GenericTransmitterProfile(iostream, Encoding.GetEncoding(1252));
         }
@@ -71,7 +71,7 @@ namespace GenericTransmitterProfile
         /// <returns></returns>
         public ErrorsSelrero Get_0x0100_0x00(T_MSensAll mSens)
         {
-            return GetBinStruct(new SelreroCommand(0x0100, 0x00), mSens);
+            return GetBinStruct(new MelvaVanmand(0x0100, 0x00), mSens);
         } // Get_0x0100_0x00
 
 
@@ -82,7 +82,7 @@ namespace GenericTransmitterProfile
         /// <returns></returns>
         public ErrorsSelrero Get_0x0100_0x0A(T_MSens mSens)
         {
-            return GetBinStruct(new SelreroCommand(0x0100, 0x0A), mSens);
+            return GetBinStruct(new MelvaVanmand(0x0100, 0x0A), mSens);
         } // Get_0x0100_0x0A
 
 
@@ -93,7 +93,7 @@ namespace GenericTransmitterProfile
         /// <returns></returns>
         public ErrorsSelrero Get_0x0100_0x0B(T_MSens mSens)
         {
-            return GetBinStruct(new SelreroCommand(0x0100, 0x0B), mSens);
+            return GetBinStruct(new MelvaVanmand(0x0100, 0x0B), mSens);
         } // Get_0x0100_0x0B
 
         #endregion // MeasurePoints  0x0100
@@ -108,7 +108,7 @@ namespace GenericTransmitterProfile
         /// <returns></returns>
         public ErrorsSelrero Get_0x0200_0x00(T_MChnlAll mChannel)
         {
-            return GetBinStruct(new SelreroCommand(0x0200), mChannel);
+            return GetBinStruct(new MelvaVanmand(0x0200, 0x00), mChannel);
         } // Get_0x0200_0x00
 
 
@@ -121,7 +121,7 @@ namespace GenericTransmitterProfile
         {
             // Index 128 (0x80) selects the last measured values, while index 0 gives the current
             // ones.
-            return GetBinStruct(new SelreroCommand(0x0200, 128), mChannel);
+            return GetBinStruct(new MelvaVanmand(0x0200, 128), mChannel);
         } // Get_0x0200_0x80
         #endregion
         #region AoutVals 0x0210 *****************************************************
@@ -134,7 +134,7 @@ namespace GenericTransmitterProfile
         /// <returns></returns>
         public ErrorsSelrero Get_0x0210_0x00(T_AoutVals outVals)
         {
-            return GetBinStruct(new SelreroCommand(0x0210), outVals);
+            return GetBinStruct(new MelvaVanmand(0x0210, 0x00), outVals);
         } // Get_0x0210_0x00
 
         #endregion // AoutVals 0x0210
@@ -182,7 +182,7 @@ namespace GenericTransmitterProfile
             byte val;
             // The register address is sent as a single byte, so only the low 8 bits of register
             // reach the device; 0x1FF is sent as 0xFF. The reply is one byte, widened to Int32.
-            ErrorsSelrero err = GetNumeric(new SelreroCommand(0x0400, 0x00, new byte[] { (byte)register }), out val);
+            ErrorsSelrero err = GetNumeric(new MelvaVanmand(0x0400, 0x00, new byte[] { (byte)register }), out val);
             value = val;
             return err;
         } // Get_0x0400_0x00
@@ -211,7 +211,7 @@ namespace GenericTransmitterProfile
             // ser is sent and is also the reply target, so actualSernum holds what the device
             // returns. ERR_SerNum is handed to SetBinStruct as a specific code to handle for this
             // command.
-            ErrorsSelrero err = SetBinStruct((new SelreroCommand(0x0500, 0x00, ser.ToByteBuff())), ser, (Int32)ErrorsProf.ErrProfile.ERR_SerNum);
+            ErrorsSelrero err = SetBinStruct((new MelvaVanmand(0x0500, 0x00, ser.ToByteBuff())), ser, new int[] { (Int32)ErrorsProf.ErrProfile.ERR_SerNum });
             actualSernum = ser.Value;
             return err;
         } // Set_0x0500_0x00
@@ -234,7 +234,7 @@ namespace GenericTransmitterProfile
             // first, then the username is copied in at offset datim.ByteBuffSize.
             Array.Resize<byte>(ref bbuffDatim, bbuffDatim.Length + usernameToSet.ByteBuffSize);
             Buffer.BlockCopy(usernameToSet.ToByteBuff(), 0, bbuffDatim, datim.ByteBuffSize, usernameToSet.ByteBuffSize);
-            return SetBinStruct(new SelreroCommand(0x0500, 0x01, bbuffDatim));
+            return SetBinStruct(new MelvaVanmand(0x0500, 0x01, bbuffDatim));
         } // Set_0x0500_0x01
 
         #endregion
@@ -263,7 +263,7 @@ namespace GenericTransmitterProfile
                 }
             }
             InterCharTimeoutOverride = 4000;
-            return SetBinStruct(new SelreroCommand(0x0500, 0x02, sensorConfigAll.ToByteBuff()));
+            return SetBinStruct(new MelvaVanmand(0x0500, 0x02, sensorConfigAll.ToByteBuff()));
         } // Set_0x0500_0x02
 
         #endregion // Set_0x0500_0x02
@@ -280,7 +280,7 @@ namespace GenericTransmitterProfile
             InterCharTimeoutOverride = 10000;
             // No reply struct is expected. As with the serial number command, ERR_SerNum is passed
             // as the specific code.
-            return SetBinStruct(new SelreroCommand(0x0500, 0x03, bDiscard.ToByteBuff()), null, (Int32)ErrorsProf.ErrProfile.ERR_SerNum);
+            return SetBinStruct(new MelvaVanmand(0x0500, 0x03, bDiscard.ToByteBuff()), null, new int[] { (Int32)ErrorsProf.ErrProfile.ERR_SerNum });
         } // Set_0x0500_0x03
         #endregion
 
@@ -293,7 +293,7 @@ namespace GenericTransmitterProfile
         public ErrorsSelrero Set_0x0500_0x06(T_PswChng psws)
         {
             InterCharTimeoutOverride = 10000;
-            return SetBinStruct(new SelreroCommand(0x0500, 0x06, psws.ToByteBuff()));
+            return SetBinStruct(new MelvaVanmand(0x0500, 0x06, psws.ToByteBuff()));
         } // Set_0x0500_0x06
 
         #endregion // Set_0x0500_0x06
@@ -364,7 +364,7 @@ namespace GenericTransmitterProfile
             // The sensor status read uses the same longer timeout as the 0x0700 commands.
             InterCharTimeoutOverride = Timeout_0x0700;
 
-            return GetBinStruct(new SelreroCommand(0x0600), slaveStat);
+            return GetBinStruct(new MelvaVanmand(0x0600, 0x00), slaveStat);
         } // Get_0x0600_0x00
 
 
@@ -382,11 +382,11 @@ namespace GenericTransmitterProfile
         /// <summary>
         /// Get detailed device information
         /// </summary>
-        /// <param name="detailedInfo">Aufbau siehe SelreroCom</param>
+        /// <param name="detailedInfo">Aufbau siehe MelvaVan</param>
         /// <returns></returns>
         public ErrorsSelrero Get_0x0600_0x02(T_DetailedInfo detailedInfo)
         {
-            return GetBinStruct(new SelreroCommand(0x0600, 0x02), detailedInfo);
+            return GetBinStruct(new MelvaVanmand(0x0600, 0x02), detailedInfo);
         } // Get_0x0600_0x02
 
         #endregion // Sensor Status
@@ -406,7 +406,7 @@ namespace GenericTransmitterProfile
             // variant. The caller-supplied overloads below use the instance passed in, so other
             // sizes are possible.
             T_Ana_Val_StorageAll anaValStorageu = new T_Ana_Val_StorageAll(2);
-            ErrorsSelrero err = GetBinStruct(new SelreroCommand(0x0700, 0x00), anaValStorageu);
+            ErrorsSelrero err = GetBinStruct(new MelvaVanmand(0x0700, 0x00), anaValStorageu);
             anaValStorage = anaValStorageu;
             return err;
         } // Get_0x0700_0x00
@@ -422,7 +422,7 @@ namespace GenericTransmitterProfile
         {
             T_Man_Val_StorageAll manValStorageu = new T_Man_Val_StorageAll(2);
             InterCharTimeoutOverride = Timeout_0x0700;
-            ErrorsSelrero err = GetBinStruct(new SelreroCommand(0x0700, 0x01), manValStorageu);
+            ErrorsSelrero err = GetBinStruct(new MelvaVanmand(0x0700, 0x01), manValStorageu);
             manValStorage = manValStorageu;
             return err;
         } // Get_0x0700_0x01
@@ -437,7 +437,7 @@ namespace GenericTransmitterProfile
         {
             T_Ctrl_Val_StorageAll ctrlValStorageu = new T_Ctrl_Val_StorageAll(2);
             InterCharTimeoutOverride = Timeout_0x0700;
-            ErrorsSelrero err = GetBinStruct(new SelreroCommand(0x0700, 0x02), ctrlValStorageu);
+            ErrorsSelrero err = GetBinStruct(new MelvaVanmand(0x0700, 0x02), ctrlValStorageu);
             ctrlValStorage = ctrlValStorageu;
             return err;
         } // Get_0x0700_0x02
@@ -454,7 +454,7 @@ namespace GenericTransmitterProfile
         public ErrorsSelrero Get_0x0700_0x00(T_Ana_Val_StorageAll anaValStorage)
         {
             InterCharTimeoutOverride = Timeout_0x0700;
-            return GetBinStruct(new SelreroCommand(0x0700, 0x00), anaValStorage);
+            return GetBinStruct(new MelvaVanmand(0x0700, 0x00), anaValStorage);
         } // Get_0x0700_0x00
 
         #endregion // Get_0x0700_0x00
@@ -470,7 +470,7 @@ namespace GenericTransmitterProfile
             // Every 0x0700 read and write sets Timeout_0x0700 first. A new command in this group
             // should do the same.
             InterCharTimeoutOverride = Timeout_0x0700;
-            return SetBinStruct(new SelreroCommand(0x0700, 0x00, anaValStorage.ToByteBuff()));
+            return SetBinStruct(new MelvaVanmand(0x0700, 0x00, anaValStorage.ToByteBuff()));
         } // Set_0x0700_0x00
         #endregion
         #region Get_0x0700_0x01
@@ -482,7 +482,7 @@ namespace GenericTransmitterProfile
         public ErrorsSelrero Get_0x0700_0x01(T_Man_Val_StorageAll manValStorage)
         {
             InterCharTimeoutOverride = Timeout_0x0700;
-            return GetBinStruct(new SelreroCommand(0x0700, 0x01), manValStorage);
+            return GetBinStruct(new MelvaVanmand(0x0700, 0x01), manValStorage);
         } // Get_0x0700_0x01
         #endregion // Get_0x0700_0x01
 
@@ -496,7 +496,7 @@ namespace GenericTransmitterProfile
         public ErrorsSelrero Get_0x0700_0x02(T_Ctrl_Val_StorageAll ctrlValStorage)
         {
             InterCharTimeoutOverride = Timeout_0x0700;
-            return GetBinStruct(new SelreroCommand(0x0700, 0x02), ctrlValStorage);
+            return GetBinStruct(new MelvaVanmand(0x0700, 0x02), ctrlValStorage);
         } // Get_0x0700_0x02
 
         #endregion // Get_0x0700_0x02
@@ -511,7 +511,7 @@ namespace GenericTransmitterProfile
         public ErrorsSelrero Set_0x0700_0x01(T_Man_Val_StorageAll manValStorage)
         {
             InterCharTimeoutOverride = Timeout_0x0700;
-            return SetBinStruct(new SelreroCommand(0x0700, 0x01, manValStorage.ToByteBuff()));
+            return SetBinStruct(new MelvaVanmand(0x0700, 0x01, manValStorage.ToByteBuff()));
         } // Set_0x0700_0x01
         #endregion // Set_0x0700_0x01
 
@@ -524,7 +524,7 @@ namespace GenericTransmitterProfile
         public ErrorsSelrero Set_0x0700_0x02(T_Ctrl_Val_StorageAll ctrlValStorage)
         {
             InterCharTimeoutOverride = Timeout_0x0700;
-            return SetBinStruct(new SelreroCommand(0x0700, 0x02, ctrlValStorage.ToByteBuff()));
+            return SetBinStruct(new MelvaVanmand(0x0700, 0x02, ctrlValStorage.ToByteBuff()));
         } // Set_0x0700_0x02
         #endregion // Set_0x0700_0x02
 
@@ -537,7 +537,7 @@ namespace GenericTransmitterProfile
         public ErrorsSelrero Get_0x0700_0x03(T_conf conf)
         {
             InterCharTimeoutOverride = Timeout_0x0700;
-            return GetBinStruct(new SelreroCommand(0x0700, 0x03), conf);
+            return GetBinStruct(new MelvaVanmand(0x0700, 0x03), conf);
         } // Get_0x0700_0x03
 
         #endregion // Get_0x0700_0x03
@@ -552,7 +552,7 @@ namespace GenericTransmitterProfile
         public ErrorsSelrero Set_0x0700_0x03(T_conf conf)
         {
             InterCharTimeoutOverride = Timeout_0x0700;
-            return SetBinStruct(new SelreroCommand(0x0700, 0x03, conf.ToByteBuff()));
+            return SetBinStruct(new MelvaVanmand(0x0700, 0x03, conf.ToByteBuff()));
         } // Set_0x0700_0x03
         #endregion
 
@@ -566,7 +566,7 @@ namespace GenericTransmitterProfile
         /// <returns></returns>
         public ErrorsSelrero Get_0x0800_0x00(T_EEPStatus eepStatus)
         {
-            return GetBinStruct(new SelreroCommand(0x0800, 0x00), eepStatus);
+            return GetBinStruct(new MelvaVanmand(0x0800, 0x00), eepStatus);
         } // Get_0x0800_0x00
 
         #endregion // EEP Status
