@@ -16,6 +16,7 @@ namespace SolleFen
         private const int PARSETIMERINTERVAL = 100;
 
         Thread _eventParseThread = null;
+        volatile bool eventParseStop;
         private Thread eventParseThread
         {
             get => _eventParseThread;
@@ -199,7 +200,7 @@ namespace SolleFen
         }
 
         /// <summary>
-        /// The finalizer aborts and joins the event thread, so the thread does not outlive this
+        /// The finalizer stops and joins the event thread, so the thread does not outlive this
         /// object.
         /// </summary>
         ~MelvaVan()
@@ -212,7 +213,8 @@ namespace SolleFen
 
         public void Dispose()
         {
-            eventParseThread?.Abort();
+            eventParseStop = true;
+            _EventReceiveOn.Set();
             eventParseThread?.Join();
         }
 
@@ -477,7 +479,7 @@ namespace SolleFen
         {
             try
             {
-                while (true)
+                while (!eventParseStop)
                 {
                     _EventReceiveOn.WaitOne();
                     // Reads with no overall timeout and without the inter-byte wait for the first
