@@ -29,14 +29,14 @@ namespace GenericTransmitterProfile
             /// repeat the first block's pattern.
             /// </summary>
             public readonly static T_Quantity[] DeviceQuantities = new T_Quantity[NumberMeasurands * MeasValsPerSensor]
-            { new T_Quantity(Category.pressure, Unit.mbarA),
-              new T_Quantity(Category.pressure, Unit.mbarG),
-              new T_Quantity(Category.temperature, Unit.Cel),
-              new T_Quantity(Category.temperature, Unit.Cel),
-              new T_Quantity(Category.pressure, Unit.mbarA),
-              new T_Quantity(Category.pressure, Unit.mbarG),
-              new T_Quantity(Category.temperature, Unit.Cel),
-              new T_Quantity(Category.temperature, Unit.Cel)
+            { T_Quantity.q_AtmPress,
+              T_Quantity.q_RelPress,
+              T_Quantity.q_Temperature,
+              T_Quantity.q_Temperature,
+              T_Quantity.q_AtmPress,
+              T_Quantity.q_RelPress,
+              T_Quantity.q_Temperature,
+              T_Quantity.q_Temperature
             };
 
             /// <summary>
