@@ -93,53 +93,91 @@ namespace Example
         public override void Post(SendOrPostCallback d, object state) => work.Add(() => d(state));
     }
 
-    /// <summary>Prints every message and answers as a user who takes the default button.</summary>
+    /// <summary>
+    /// Prints every message and answers as a user who takes the default button, or with the answers queued in
+    /// <see cref="Answer"/>: a Buttons answers the next question, a string the next password dialog, a T_PswChng
+    /// the next password change dialog (its new password checked by ChangePasswordCommand.ValidatePsw).
+    /// </summary>
     public class ConsolePopupService : IPopupService
     {
+        readonly Queue<object> answers = new Queue<object>();
+        /// <summary>Every message shown, in order.</summary>
+        public List<string> Shown { get; } = new List<string>();
+
+        public void Answer(params object[] a) { lock (answers) foreach (var x in a) answers.Enqueue(x); }
+        public void ClearAnswers() { lock (answers) answers.Clear(); }
+
+        bool Next<T>(out T answer)
+        {
+            lock (answers)
+            {
+                var next = answers.Count > 0 && answers.Peek() is T a;
+                answer = next ? (T)answers.Dequeue() : default;
+                return next;
+            }
+        }
+
+        void Print(string text)
+        {
+            lock (Shown) Shown.Add(text);
+            Console.WriteLine(text);
+        }
+
         /// <summary>What the user types into a password dialog (null: cancels).</summary>
         public string Password { get; set; }
         /// <summary>The file the user picks in a file dialog (null: cancels).</summary>
         public string FileName { get; set; }
 
-        public void ShowSimplePopup(string message) => Console.WriteLine(message);
+        public void ShowSimplePopup(string message) => Print(message);
         public Task ShowIndicatorAsync() => Task.CompletedTask;
         public Task DismissIndicatorAsync() => Task.CompletedTask;
 
         public Task ShowNovaxError(ErrorsSelrero error)
         {
-            Console.WriteLine($"Error: {error}");
+            Print($"Error: {error}");
             return Task.CompletedTask;
         }
 
         public Buttons ShowMessageDialog(SynchronizationContext ViewContext, InfoKind ik, string message)
         {
-            Console.WriteLine($"{ik}: {message}");
+            Print($"{ik}: {message}");
             return Buttons.BtnOk;
         }
 
         public Buttons ShowInfo(InfoKind kind, MessageBoxButton? msgButtons, Buttons? defaultButton, string caption, string message, out Buttons answer)
         {
-            answer = defaultButton ?? (msgButtons == MessageBoxButton.YesNo || msgButtons == MessageBoxButton.YesNoCancel ? Buttons.BtnYes : Buttons.BtnOk);
-            Console.WriteLine($"{kind}: {caption} {message} [{answer}]");
+            answer = Next(out Buttons a) ? a : defaultButton ?? (msgButtons == MessageBoxButton.YesNo || msgButtons == MessageBoxButton.YesNoCancel ? Buttons.BtnYes : Buttons.BtnOk);
+            Print($"{kind}: {caption} {message} [{answer}]");
             return answer;
         }
 
-        public string ShowPasswordChangeDialog(string caption, string message, bool pswIsSet, bool oldPasswordWrong, int maxPasswordLength, string newPsw, ref T_PswChng pswChange) => Ask(caption, message);
+        public string ShowPasswordChangeDialog(string caption, string message, bool pswIsSet, bool oldPasswordWrong, int maxPasswordLength, string newPsw, ref T_PswChng pswChange)
+        {
+            if (!Next(out T_PswChng c))
+                return Ask(caption, message);
+            Print($"{caption}: {message} [old '{c.OldPsw}', new '{c.NewPsw}']");
+            if (!AppData.VM.Commands.ChangePassword.ValidatePsw(c.NewPsw))
+                return null;
+            pswChange = c;
+            return c.NewPsw;
+        }
+
         public string ShowPasswordReenterDialog(string caption, string message, int maxPasswordLength) => Ask(caption, message);
-        public Task<string> ShowUnlockDialog(string caption, string message, int maxPasswordLength, string wrongPasswordText) => Task.FromResult(Ask(caption, message));
+        public Task<string> ShowUnlockDialog(string caption, string message, int maxPasswordLength, string wrongPasswordText) => Task.FromResult(Ask(caption, $"{message} {wrongPasswordText}"));
 
         public string ShowFileOpenDialog(string filter) => Pick(filter);
         public string ShowFileSaveDialog(string filter) => Pick(filter);
 
         string Ask(string caption, string message)
         {
-            Console.WriteLine($"{caption}: {message} [{(Password == null ? "cancel" : "password")}]");
-            return Password;
+            var password = Next(out string p) ? p : Password;
+            Print($"{caption}: {message} [{(password == null ? "cancel" : $"'{password}'")}]");
+            return password;
         }
 
         string Pick(string filter)
         {
-            Console.WriteLine($"File ({filter}): {FileName ?? "cancel"}");
+            Print($"File ({filter}): {FileName ?? "cancel"}");
             return FileName;
         }
     }

@@ -38,6 +38,8 @@ namespace Example
             Set(0x0600, 0, data.SlaveStatesAll.ToByteBuff());
             Set(0x0600, 2, data.DetailedInfo.ToByteBuff());
             Set(0x0500, 8, new[] { (byte)T_ManValMode.MV_NO });
+            foreach (var i in new[] { 0, 1, 2, 3, 6, 7 })
+                Set(0x0500, i, new byte[0]);                                   // administration writes, kept as written
             Set(0x0800, 0, data.EEPStatus.ToByteBuff());
             // Measurand 1 is relative humidity in %, measurand 2 temperature in °C; the outputs 4..20 mA over 0..100 % and -20..80 °C.
             SetLiveValues(new[] { 45.3f, 22.8f }, new[] { 0.011248f, 0.010848f });

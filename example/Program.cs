@@ -1,6 +1,7 @@
 // The example plays the host of PelneLor.Core (the part a WPF or mobile app would play): it gives the core a
 // hardware layer with one adapter, behind which an nLink-Analog stand-in answers, and a popup service on the
-// console, starts the ViewModel and prints the transmitter once it is online.
+// console, starts the ViewModel and prints the transmitter once it is online; then it runs the commands named on its
+// command line.
 using System;
 using System.Text;
 
@@ -11,7 +12,8 @@ namespace Example
         public static int Main(string[] args)
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-            var host = new ExampleHost(("USB-0001", new NLinkAnalogStandIn()));
+            var transmitter = new NLinkAnalogStandIn();
+            var host = new ExampleHost(("USB-0001", transmitter));
             host.Start();
             if (!host.WaitOnline())
             {
@@ -19,8 +21,8 @@ namespace Example
                 return 1;
             }
             host.PrintDevice();
-            // Once online, the commands named in args run here (none yet).
-            return 0;
+            // Once online, the commands named in args run in order (README: Example).
+            return new CommandRunner(host, transmitter).Run(args) ? 0 : 1;
         }
     }
 }
