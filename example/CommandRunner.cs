@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using PelneLor.Core;
+using PelneLor.Core.ViewModel;
 using static GenericTransmitterProfile.GenericTransmitterTypes;
 
 namespace Example
@@ -16,6 +17,8 @@ namespace Example
         readonly NLinkAnalogStandIn device;
         DateTime lastStateChange = DateTime.Now;
         byte[] lastPswChange, lastUnlock;
+        /// <summary>The objects the commands write (opcode, index).</summary>
+        static readonly (int op, int ix)[] written = { (0x0004, 0), (0x0500, 0), (0x0500, 1), (0x0500, 2), (0x0500, 3), (0x0500, 6), (0x0500, 7), (0x0500, 8), (0x0700, 0), (0x0700, 1), (0x0700, 3) };
 
         public CommandRunner(ExampleHost host, NLinkAnalogStandIn device)
         {
@@ -39,6 +42,7 @@ namespace Example
                 foreach (var arg in parts.Length > 1 ? parts[1].Split(',') : new string[0])
                     if (Enum.TryParse("Btn" + arg, true, out Buttons button)) host.Popups.Answer(button); else values.Add(arg);
                 Console.WriteLine($"> {word}");
+                var before = written.Select(k => device.Get(k.op, k.ix)).ToArray();
                 Func<bool> done = () => true;
                 if (!Start(parts[0].ToLowerInvariant(), values, ref done))
                 {
@@ -51,6 +55,8 @@ namespace Example
                     return false;
                 }
                 host.Popups.ClearAnswers();
+                var sent = written.Where((k, i) => device.Get(k.op, k.ix) != before[i]).Select(k => $"{k.op:X4}/{k.ix:X2}");
+                Console.WriteLine($"  written to the device: {string.Join(" ", sent)}");
                 PlayDevice();
                 var d = host.VM.Device.ReadData;
                 Console.WriteLine($"  device {d.SerialNumber}: {host.VM.DeviceStateInternal.LockState}, flags {host.VM.DeviceStateInternal.FlagsAsEnum}, manual value mode {d.ManValMode}");
@@ -64,25 +70,25 @@ namespace Example
             var commands = vm.Commands;
             switch (name)
             {
-                case "read": commands.ReadDeviceData.Execute(null); break;
-                case "write": commands.WriteDeviceData.Execute(null); break;
+                case "read": Execute(commands.ReadDeviceData); break;
+                case "write": Execute(commands.WriteDeviceData); break;
                 case "lock":
                 case "unlock":
                     host.Popups.Answer(values.ToArray());
-                    commands.LockUnlock.Execute(null);
+                    Execute(commands.LockUnlock);
                     break;
                 case "password":
                     var change = new T_PswChng { OldPsw = values[0], NewPsw = values[1] };
                     host.Popups.Answer(change, values.Count > 2 ? values[2] : values[1]);
-                    commands.ChangePassword.Execute(null);
+                    Execute(commands.ChangePassword);
                     break;
-                case "search": commands.SearchSensors.Execute(null); break;
+                case "search": Execute(commands.SearchSensors); break;
                 case "manval":
                     vm.Device.LocalData.ManValMode = (T_ManValMode)Enum.Parse(typeof(T_ManValMode), values[0]);
-                    commands.SetManVal.Execute(null);
+                    Execute(commands.SetManVal);
                     break;
-                case "testerror": commands.TestError.Execute(null); break;
-                case "update": commands.Update.Execute(null); break;
+                case "testerror": Execute(commands.TestError); break;
+                case "update": Execute(commands.Update); break;
                 case "autoread": vm.AutoRead = true; break;
                 case "autowrite": vm.AutoWrite = true; break;
                 case "newdevice":
@@ -93,6 +99,15 @@ namespace Example
                 default: return false;
             }
             return true;
+        }
+
+        /// <summary>Runs the command as the view does: only when it can execute (else its button is disabled).</summary>
+        static void Execute(CommandBase command)
+        {
+            if (command.CanExecute(null))
+                command.Execute(null);
+            else
+                Console.WriteLine("  disabled (the view greys it out)");
         }
 
         /// <summary>Waits until the command's work is done: online, polled, initialized and no state change for a second.</summary>

@@ -52,6 +52,12 @@ public class PelneLorCoreCommandsTests : IDisposable
     bool Settled => host.WaitOnline(0) && !t.NoInit;
     int CountShown(string text) { lock (Popups.Shown) return Popups.Shown.Count(s => s.Contains(text)); }
     static float[] Floats(float v) => Enumerable.Repeat(v, 20).ToArray();
+    /// <summary>Runs the command as the view does: only when it can execute.</summary>
+    static void Run(CommandBase command, object parameter = null)
+    {
+        Assert.True(command.CanExecute(parameter));
+        command.Execute(parameter);
+    }
     static T_PswChng Psw(byte[] b) { var p = new T_PswChng(); p.FromByteBuff(b); return p; }
 
     [Theory]
@@ -82,7 +88,7 @@ public class PelneLorCoreCommandsTests : IDisposable
         local.AnaValStorage.AnaStorage[1].To = Floats(2.5f);
         local.ManValStorage.ManStorage[0].ManVal = Floats(3.5f);
         var expected = new BinStructBase[] { local.Conf, local.AnaValStorage, local.ManValStorage }.Select(r => r.ToByteBuff()).ToArray();
-        Commands.WriteDeviceData.Execute(null);
+        Run(Commands.WriteDeviceData);
         Until(() => { lock (states) return states.Contains(nameof(ScanForDevice)) && Settled; });
         Assert.Equal(expected, new[] { t.Get(0x0700, 3), t.Get(0x0700, 0), t.Get(0x0700, 1) });
         Assert.Equal(new T_SensConfAll(local.SlaveStatesAll.SlaveStatAll.Length).ByteBuffSize, t.Get(0x0500, 2).Length);
@@ -99,7 +105,7 @@ public class PelneLorCoreCommandsTests : IDisposable
     {
         Start(flags, "abc12");
         Popups.Answer(passwords);
-        Commands.LockUnlock.Execute(null);
+        Run(Commands.LockUnlock);
         Until(() => CountShown(TextRes.TbPasswordProt) == dialogs && Encoding.ASCII.GetString(t.Get(0x0500, 7)) == sent
             && host.WaitOnline(0));
         Thread.Sleep(500);
@@ -116,7 +122,7 @@ public class PelneLorCoreCommandsTests : IDisposable
     {
         Start(flags);
         Popups.Answer(new T_PswChng { OldPsw = oldPsw, NewPsw = newPsw }, retyped);
-        Commands.ChangePassword.Execute(null);
+        Run(Commands.ChangePassword);
         Until(() => CountShown(shown) == 1 && !Commands.ChangePassword.ChangingPassword);
         var change = t.Get(0x0500, 6);
         Assert.Equal(sent == null ? "" : $"{oldPsw}>{sent}", change.Length == 0 ? "" : $"{Psw(change).OldPsw}>{Psw(change).NewPsw}");
@@ -130,7 +136,7 @@ public class PelneLorCoreCommandsTests : IDisposable
         Start();
         var device = vm.Device;
         Popups.Answer(answer);
-        Commands.SearchSensors.Execute(null);
+        Run(Commands.SearchSensors);
         if (answer == Buttons.BtnOk)
             Until(() => vm.Device != device && host.WaitOnline(0));
         Assert.Equal(1, CountShown(TextRes.TbSearchExecute));
@@ -148,7 +154,7 @@ public class PelneLorCoreCommandsTests : IDisposable
         Start();
         vm.Device.LocalData.ManValMode = mode;
         Popups.Answer(answers.Cast<object>().ToArray());
-        Commands.SetManVal.Execute(null);
+        Run(Commands.SetManVal);
         if (set)
             Until(() => vm.Device.ReadData.ManValMode == mode);
         Assert.Equal(questions, CountShown("Warning: "));
@@ -160,9 +166,9 @@ public class PelneLorCoreCommandsTests : IDisposable
     public void TestErrorShowsItsErrorAndUpdateItsNote()
     {
         Start();
-        Commands.TestError.Execute(null);
+        Run(Commands.TestError);
         Until(() => CountShown("Error: NoProtocol") == 1 && host.WaitOnline(0));
-        Commands.Update.Execute(null);
+        Run(Commands.Update);
         Assert.Equal(1, CountShown("This function is not implemented yet."));
     }
 }
