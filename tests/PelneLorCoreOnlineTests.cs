@@ -1,8 +1,8 @@
 // Issue 4's jobs through the ViewModel as the example (example/ExampleHost) joins it: adapter selection and the
 // scan loop to Online, the Incompatible path, the Online poll, UsbAdaptersRefresh.
 // The ViewModel and AppData.VM are process-wide (the states of PelneLor.Core reach the ViewModel through
-// AppData.VM): every test class that starts a ViewModel joins [Collection("ViewModel")], whose tests run one
-// after another and never alongside other tests; each test ends its ViewModel's polling when it is done.
+// AppData.VM): every test class that starts a ViewModel derives from ViewModelTests and carries
+// [Collection("ViewModel")], whose tests run one after another and never alongside other tests.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -19,13 +19,13 @@ using Xunit;
 [CollectionDefinition("ViewModel", DisableParallelization = true)]
 public class ViewModelCollection { }
 
-[Collection("ViewModel")]
-public class PelneLorCoreOnlineTests : IDisposable
+/// <summary>Starts a ViewModel on the example's host; ends its polling when the test is done.</summary>
+public abstract class ViewModelTests : IDisposable
 {
-    const int Timeout = 20000;
-    ExampleHost host;
+    protected const int Timeout = 20000;
+    protected ExampleHost host;
 
-    ViewModel Start(params (string, Stream)[] adapters)
+    protected ViewModel Start(params (string, Stream)[] adapters)
     {
         host = new ExampleHost(adapters);
         return host.Start();
@@ -38,7 +38,11 @@ public class PelneLorCoreOnlineTests : IDisposable
         var poll = (BackgroundWorker)typeof(ViewModel).GetField("bwCommunicate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.VM);
         SpinWait.SpinUntil(() => !poll.IsBusy, Timeout);
     }
+}
 
+[Collection("ViewModel")]
+public class PelneLorCoreOnlineTests : ViewModelTests
+{
     [Fact]
     public void OneAdapterIsScannedInitializedAndOnline()
     {
