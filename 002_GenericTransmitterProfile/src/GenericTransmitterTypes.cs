@@ -1611,17 +1611,18 @@ namespace GenericTransmitterProfile
             // While setting or getting properties in the bin struct, the true element count is ignored.
             // The defined element count is set over and over again.
             // This value can be adapted by the design time property.
-            public T_Ana_Val_StorageAll(int channels): base()
+            public T_Ana_Val_StorageAll(int channels, bool fixedCount = true): base()
             {
                 this.anaStorage = TypeHelper.RegNewProperty<BinStructArray<T_Ana_Val_Storage>>(
-                    new BinStructArray<T_Ana_Val_Storage>(channels, true), "");
+                    new BinStructArray<T_Ana_Val_Storage>(channels, fixedCount), "");
             }
 
             /// <summary>
-            /// Without an argument, two channels are assumed.
+            /// Without an argument, two channels are assumed, with a flexible count that XML data
+            /// (templates) sets.
             /// </summary>
             public T_Ana_Val_StorageAll()
-                : this(2)
+                : this(2, false)
             {
             }
 
@@ -1663,17 +1664,18 @@ namespace GenericTransmitterProfile
             // While setting or getting properties in the bin struct, the true element count is ignored.
             // The defined element count is set over and over again.
             // This value can be adapted by the design time property.
-            public T_Man_Val_StorageAll(int channels) : base()
+            public T_Man_Val_StorageAll(int channels, bool fixedCount = true) : base()
             {
                 this.manStorage = TypeHelper.RegNewProperty<BinStructArray<T_Man_Val_Storage>>(
-                    new BinStructArray<T_Man_Val_Storage>(channels, true), "");
+                    new BinStructArray<T_Man_Val_Storage>(channels, fixedCount), "");
             }
 
             /// <summary>
-            /// Without an argument, two channels are assumed.
+            /// Without an argument, two channels are assumed, with a flexible count that XML data
+            /// (templates) sets.
             /// </summary>
             public T_Man_Val_StorageAll()
-                : this(2)
+                : this(2, false)
             {
             }
 
@@ -1739,16 +1741,17 @@ namespace GenericTransmitterProfile
             // While setting or getting properties in the bin struct, the true element count is ignored.
             // The defined element count is set over and over again.
             // This value can be adapted by the design time property.
-            public T_Ctrl_Val_StorageAll(int channels) : base()
+            public T_Ctrl_Val_StorageAll(int channels, bool fixedCount = true) : base()
             {
                 this.ctrlStorage = TypeHelper.RegNewProperty<BinStructArray<T_Ctrl_Val_Storage>>(
-                    new BinStructArray<T_Ctrl_Val_Storage>(channels, true), "");
+                    new BinStructArray<T_Ctrl_Val_Storage>(channels, fixedCount), "");
             }
 
             /// <summary>
-            /// Without an argument, two channels are assumed.
+            /// Without an argument, two channels are assumed, with a flexible count that XML data
+            /// (templates) sets.
             /// </summary>
-            public T_Ctrl_Val_StorageAll():this(2) {}
+            public T_Ctrl_Val_StorageAll():this(2, false) {}
 
             public T_Ctrl_Val_Storage[] CtrlStorage
             {
