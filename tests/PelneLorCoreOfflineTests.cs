@@ -72,4 +72,53 @@ public class PelneLorCoreOfflineTests
         Assert.NotNull(vm.DeviceSettingsVM.MeasurementVM);
         Assert.True(vm.Commands.SaveTemplate.CanExecute(null));
     }
+    [Fact]
+    public void SettingsEditsReachLocalDataAndAUnitChangeConvertsWithinItsLimits()
+    {
+        vm.SelectedDeviceType = DeviceType.QuantaDatRL;
+        DeviceSettingsViewModel s = vm.DeviceSettingsVM;
+        DeviceData local = vm.Device.LocalData;
+        int temp = Array.IndexOf(local.Conf.DeviceQuantities.Quantities, T_Quantity.q_Temperature); // measurand 2 is a temperature
+        s.MeasurementVM.AbsPressC = 950;
+        s.AnalogOutputsVM.AnalogChannels[1].To = 60;
+        s.AnalogOutputsVM.AnalogChannels[1].OnFail = 3;
+        s.ManualValuesVM.ManValsChannels[1].ManVal = 20;
+        s.ControlRangeVM.CtrlRngChannels[1].Hyst = 2;
+        s.RelayOutputsVM.RelayChannels[0].SelectedChannelLink = T_ChannelLink.CL_CTRL1;
+        s.RelayOutputsVM.RelayChannels[0].DelayOn = TimeSpan.FromSeconds(90);
+        Assert.Equal(950, local.Conf.Measurement.AbsPressC);
+        Assert.Equal(60, local.AnaValStorage.AnaStorage[1].To[temp]);
+        Assert.Equal(1.5f, local.Conf.Analout.Ch[1].Onfail);
+        Assert.Equal(20, local.ManValStorage.ManStorage[1].ManVal[temp]);
+        Assert.Equal(2, local.CtrlValStorage.CtrlStorage[1].Hyst[temp]);
+        Assert.Equal(T_ChannelLink.CL_CTRL1, local.Conf.Relays.Ch[0].ChLink);
+        Assert.Equal(90, local.Conf.Relays.Ch[0].DelayOn);
+
+        s.MeasurementVM.MeasurementChannels[1].SelectedUnit = T_Unit.u_degreeF;
+        Assert.Equal(T_Unit.u_degreeF, local.Conf.Measurement.Measurands[1].Unit);
+        Assert.Equal(68, s.ManualValuesVM.ManValsChannels[1].ManVal);
+        Assert.Equal(3.6, s.ControlRangeVM.CtrlRngChannels[1].Hyst, 6); // a span converts without the offset
+        s.ManualValuesVM.ManValsChannels[1].ManVal = 5000;
+        Assert.Equal(999.9, s.ManualValuesVM.ManValsChannels[1].ManVal, 6); // the edit limit of degF
+    }
+
+    [Fact]
+    public void SensorAssignmentMovesAKnownSensorToTheChosenPoint()
+    {
+        vm.SelectedDeviceType = DeviceType.QuantaDat;
+        T_SlaveStat sensor = vm.Device.ReadData.SlaveStatesAll.SlaveStatAll[2];
+        sensor.SlaveStatCtrl.SensorType = T_SType.st_T___XX;
+        sensor.Serialnumber = "S3";
+        vm.Device.InitLocalData(vm.Device.LocalData);
+        vm.DeviceSettingsVM = new DeviceSettingsViewModel(vm);
+        vm.TargetVM.DeviceInfoVM.SensorInfos = new SensorInfos(vm.Device);
+        SensorAssignmentItemViewModel pointA = vm.DeviceSettingsVM.MeasurementVM.MeasurementPoints[0];
+        Assert.Equal(2, pointA.AvailableSensors.Count);
+        pointA.SelectedSensor = pointA.AvailableSensors[1];
+        T_SlaveStat[] local = vm.Device.LocalData.SlaveStatesAll.SlaveStatAll;
+        Assert.Equal("S3", local[0].Serialnumber);
+        Assert.True(local[0].SlaveStatCtrl.Assigned);
+        Assert.Same(pointA.AvailableSensors[0], local[2]);
+        Assert.Same(local[0], pointA.SelectedSensor);
+    }
 }

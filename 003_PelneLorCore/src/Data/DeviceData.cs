@@ -341,6 +341,9 @@ namespace PelneLor.Core.Data
         {
             T_MeasurandSet set = Conf.Measurement.Measurands[(int)measurand];
 
+            // The entered value is clamped to the From/To edit limits of the measurand's unit
+            // before it is converted to the standard unit.
+            value = Ranges.Limit(value, DeviceTypeConstants.Default.TEditLimits.Limits[(int)set.Unit].From, DeviceTypeConstants.Default.TEditLimits.Limits[(int)set.Unit].To);
             if (diffVal && MeasSys.MS_DiffConvertibleUnit(set.Unit))
             {
                 value = MeasSys.MS_UnitDiffConverter(value, set.Unit, MeasSys.GetStandardUnitFromQuantity(set.Quantity));
@@ -350,9 +353,6 @@ namespace PelneLor.Core.Data
                 value = MeasSys.MS_UnitConverter(value, set.Unit, MeasSys.GetStandardUnitFromQuantity(set.Quantity));
             }
 
-            // The converted standard-unit value is clamped to the From/To edit limits looked up by
-            // the measurand's unit, not by the standard unit.
-            value = Ranges.Limit(value, DeviceTypeConstants.Default.TEditLimits.Limits[(int)set.Unit].From, DeviceTypeConstants.Default.TEditLimits.Limits[(int)set.Unit].To);
             int index = GetQuantityOutIndex(set.Quantity, Conf.DeviceQuantities.Quantities);
             // A quantity missing from the device list leaves the array untouched, so the write is
             // silently dropped.
@@ -418,12 +418,12 @@ namespace PelneLor.Core.Data
 
         public double GetMeasurandVal(T_Measurand measurand, ref float[] qa)
         {
-            return GetMeasurandValEx(measurand, ref qa, true);
+            return GetMeasurandValEx(measurand, ref qa, false);
         }
 
         private void SetMeasurandVal(double value, T_Measurand measurand, ref float[] qa)
         {
-            SetMeasurandValEx(value, measurand, ref qa, true);
+            SetMeasurandValEx(value, measurand, ref qa, false);
         }
 
         public T_Measurand GetAnOutSource(int channel)
