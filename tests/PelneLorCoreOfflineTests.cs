@@ -72,6 +72,7 @@ public class PelneLorCoreOfflineTests
         Assert.NotNull(vm.DeviceSettingsVM.MeasurementVM);
         Assert.True(vm.Commands.SaveTemplate.CanExecute(null));
     }
+
     [Fact]
     public void SettingsEditsReachLocalDataAndAUnitChangeConvertsWithinItsLimits()
     {
@@ -120,5 +121,83 @@ public class PelneLorCoreOfflineTests
         Assert.True(local[0].SlaveStatCtrl.Assigned);
         Assert.Same(pointA.AvailableSensors[0], local[2]);
         Assert.Same(local[0], pointA.SelectedSensor);
+    }
+
+    /// <summary>A QuantaDat whose sensor A (serial 4711, online) is assigned, with the views a read sets up.</summary>
+    DeviceData ReadDevice()
+    {
+        vm.SelectedDeviceType = DeviceType.QuantaDat;
+        DeviceData read = vm.Device.ReadData;
+        T_SlaveStat a = read.SlaveStatesAll.SlaveStatAll[0];
+        a.SlaveStatCtrl.SensorType = T_SType.st_T___XX;
+        a.SlaveStatCtrl.Assigned = true;
+        a.SlaveStatCtrl.Online = T_BC_MEMBER_ST.DevOnline;
+        a.Serialnumber = "4711";
+        a.SwVers = "1.2";
+        a.CapabilityS = 7;
+        vm.TargetVM.HomeVM.ActualMeasVals = new ActualMeasVals(vm.Device);
+        vm.Device.Errors.CloseCommand = vm.Commands.ShowErrorInfos;
+        vm.Device.Overrides.CloseCommand = vm.Commands.ShowOverrideInfos;
+        vm.Device.ValSensors.CloseCommand = vm.Commands.ShowValSensorInfos;
+        vm.TargetVM.DeviceInfoVM.SensorInfos = new SensorInfos(vm.Device);
+        return read;
+    }
+
+    [Fact]
+    public void InfoAndHomeViewsAndTheTextsOfErrorsOverridesAndValidationSensors()
+    {
+        DeviceData read = ReadDevice();
+        T_DetailedInfo info = read.DetailedInfo;
+        info.Errors.SensorError[0].Flags = 0x01; // sensor A lost
+        info.Overrides.OverrideOn.Flags = 0x02;  // manual value of measurand 2
+        info.Val.ValSens.Flags = 0x01;           // validation sensor on A
+        read.ManValMode = T_ManValMode.MV_YES;
+        read.AOutVals.AoutVals = new float[] { 0, 0.012f, 0, 0 };
+
+        ActualMeasValChannelViewModel home = vm.TargetVM.HomeVM.ActualMeasVals[1];
+        Assert.Equal(("4711", 1, TextRes.Unit_u_degreeC, 12.0), (home.Serialnumber, home.SensError, home.Unit, Math.Round(home.AOutVal, 3)));
+        Assert.Equal(0, vm.TargetVM.HomeVM.ActualMeasVals[2].SensError); // no source
+        SensorInfoViewModel sensor = vm.TargetVM.DeviceInfoVM.SensorInfos[0];
+        Assert.Equal(("4711", "1.2 C007", true, T_Unit.u_degreeC), (sensor.Serialnumber, sensor.SwVers, sensor.HasSensorAssigned, sensor.MeasVal0Unit));
+        Assert.Equal("", vm.TargetVM.DeviceInfoVM.SensorInfos[1].SwVers);
+
+        Assert.Equal(1, vm.Device.Errors.SubInfoCount);
+        Assert.Contains("A:4711\r\n SENSOR NOT FOUND", vm.Device.Errors.Text);
+        Assert.Contains(" are active:", vm.Device.Overrides.Text);
+        Assert.Contains("Man.Val(Yes)\r\n •2:", vm.Device.Overrides.Text);
+        Assert.Contains("Sim. values from\r\n •A:4711", vm.Device.ValSensors.Text);
+        Assert.Equal((false, false, false), (vm.DeviceNoErrorPending, vm.DeviceNoOverridesPending, vm.DeviceNoValConnected));
+
+        TargetViewModel t = vm.TargetVM;
+        vm.Commands.ShowErrorInfos.Execute(null);
+        Assert.Equal((true, false, false, true), (t.ErrorsViewVisible, t.OverridesViewVisible, t.ValSensorsViewVisible, t.InfoViewVisible));
+        vm.Commands.ShowOverrideInfos.Execute(null);
+        Assert.Equal((false, true, false), (t.ErrorsViewVisible, t.OverridesViewVisible, t.ValSensorsViewVisible));
+        vm.Commands.ShowValSensorInfos.Execute(null);
+        Assert.Equal((false, false, true), (t.ErrorsViewVisible, t.OverridesViewVisible, t.ValSensorsViewVisible));
+        info.Val.ValSens.Flags = 0;
+        Assert.Equal(true, vm.DeviceNoValConnected); // and closes its panel
+        Assert.False(t.InfoViewVisible);
+    }
+
+    [Fact]
+    public void ConvertersConvertAndConvertBack()
+    {
+        DeviceData read = ReadDevice();
+        read.MChnlAll.MeasChannelAll[1].OutVal = 21.46f;
+        read.MChnlAll.MeasChannelAll[1].Valid = true;
+        var outVal = new ChannelToOutVal();
+        Assert.Equal(("21.5", "------", "------"), (outVal.Convert(1, null, null, null), outVal.Convert(0, null, null, null), outVal.Convert(4, null, null, null)));
+        Assert.Equal(2, new IntEnumConverter().Convert(T_aOutSignal.AOS_0_10V, null, null, null));
+        Assert.Equal(T_aOutSignal.AOS_0_10V, new IntEnumConverter().ConvertBack(2, typeof(T_aOutSignal), null, null));
+        Assert.Equal(-1, new IntEnumConverter().ConvertBack("2", typeof(T_aOutSignal), null, null));
+        Assert.Equal((false, true), (new InverseBoolConverter().Convert(true, null, null, null), new InverseBoolConverter().ConvertBack(false, null, null, null)));
+        Assert.Equal("4..20mA", new EnumDescriptionConverter().Convert(T_aOutSignal.AOS_4_20mA, null, null, null));
+        Assert.Equal((true, false), (new EnumToBoolConverter().Convert(T_LockState.locked, null, null, null), new EnumToBoolConverter().Convert(T_LockState.nolock, null, null, null)));
+        Assert.Equal(TextRes.TbSetPassword, new LockStateToPasswordCaptionConverter().Convert(T_LockState.nolock, null, null, null));
+        T_SlaveStat[] sensors = read.SlaveStatesAll.SlaveStatAll;
+        sensors[1].SlaveStatCtrl.SensorType = T_SType.st_Unknown;
+        var serial = new SensorSerialConverter();
+        Assert.Equal(("4711", "unknown", "none", "none"), (serial.Convert(sensors[0], null, null, null), serial.Convert(sensors[1], null, null, null), serial.Convert(sensors[2], null, null, null), serial.Convert("", null, null, null)));
     }
 }

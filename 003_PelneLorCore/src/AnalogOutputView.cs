@@ -135,7 +135,7 @@ namespace PelneLor.Core
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
 			if (value is Enum)
-			{ return (int)value; }
+			{ return System.Convert.ToInt32(value); }
 
 			return -1;
 		}
