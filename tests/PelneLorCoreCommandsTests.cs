@@ -2,9 +2,7 @@
 // on the example's online nLink-Analog stand-in, the popup answers queued in the example's popup service.
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using BinStructHelperStandard;
@@ -17,12 +15,10 @@ using Xunit;
 using static GenericTransmitterProfile.GenericTransmitterTypes;
 
 [Collection("ViewModel")]
-public class PelneLorCoreCommandsTests : IDisposable
+public class PelneLorCoreCommandsTests : ViewModelTests
 {
-    const int Timeout = 20000;
     const T_DeviceStateEnum Started = T_DeviceStateEnum.sensorPowered | T_DeviceStateEnum.SensorStartupFinished,
         PswSet = Started | T_DeviceStateEnum.devicePasswordSet, Locked = PswSet | T_DeviceStateEnum.deviceLocked;
-    ExampleHost host;
     NLinkAnalogStandIn t;
     ViewModel vm;
     List<string> states = new List<string>();
@@ -30,21 +26,13 @@ public class PelneLorCoreCommandsTests : IDisposable
     ConsolePopupService Popups => host.Popups;
     Commands Commands => vm.Commands;
 
-    void Start(T_DeviceStateEnum flags = Started, string password = null)
+    void StartOnline(T_DeviceStateEnum flags = Started, string password = null)
     {
         t = new NLinkAnalogStandIn { Password = password };
         t.Set(0x0600, 1, BitConverter.GetBytes((ushort)flags));
-        host = new ExampleHost(("USB-1", t));
-        vm = host.Start();
+        vm = Start(("USB-1", t));
         Assert.True(host.WaitOnline(Timeout));
         vm.Target.StateChanged += (s, e) => { lock (states) states.Add(e.NewState.GetType().Name); };
-    }
-
-    public void Dispose()
-    {
-        host.VM.Target = null;
-        var poll = (BackgroundWorker)typeof(ViewModel).GetField("bwCommunicate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(host.VM);
-        SpinWait.SpinUntil(() => !poll.IsBusy, Timeout);
     }
 
     void Until(Func<bool> done) => Assert.True(SpinWait.SpinUntil(done, Timeout));
@@ -67,7 +55,7 @@ public class PelneLorCoreCommandsTests : IDisposable
     [InlineData(true, Buttons.BtnNo, true, false)]    // AutoWrite, No: the local data are kept, nothing written
     public void ReadOfAnotherDeviceAsksAndTheAnswerLeads(bool autoWrite, Buttons answer, bool localKept, bool written)
     {
-        Start();
+        StartOnline();
         vm.AutoWrite = autoWrite;
         lock (Popups.Shown) Popups.Shown.Clear();
         vm.Device.LocalData.Conf.RestoredConf = 7;
@@ -82,7 +70,7 @@ public class PelneLorCoreCommandsTests : IDisposable
     [Fact]
     public void WriteSendsTheLocalDataAndTheRereadClearsNoInit()
     {
-        Start();
+        StartOnline();
         var local = vm.Device.LocalData;
         local.Conf.RestoredConf = 7;
         local.AnaValStorage.AnaStorage[1].To = Floats(2.5f);
@@ -103,7 +91,7 @@ public class PelneLorCoreCommandsTests : IDisposable
     [InlineData(Locked, new[] { "wrong" }, "", 2)]              // locked: cancelling the second dialog stops
     public void LockUnlock(T_DeviceStateEnum flags, string[] passwords, string sent, int dialogs)
     {
-        Start(flags, "abc12");
+        StartOnline(flags, "abc12");
         Popups.Answer(passwords);
         Run(Commands.LockUnlock);
         Until(() => CountShown(TextRes.TbPasswordProt) == dialogs && Encoding.ASCII.GetString(t.Get(0x0500, 7)) == sent
@@ -120,7 +108,7 @@ public class PelneLorCoreCommandsTests : IDisposable
     [InlineData(Started, "", "abc12", "abc13", null, "The passwords do not match.")]
     public void SetChangeClearPassword(T_DeviceStateEnum flags, string oldPsw, string newPsw, string retyped, string sent, string shown)
     {
-        Start(flags);
+        StartOnline(flags);
         Popups.Answer(new T_PswChng { OldPsw = oldPsw, NewPsw = newPsw }, retyped);
         Run(Commands.ChangePassword);
         Until(() => CountShown(shown) == 1 && !Commands.ChangePassword.ChangingPassword);
@@ -133,7 +121,7 @@ public class PelneLorCoreCommandsTests : IDisposable
     [InlineData(Buttons.BtnCancel)]
     public void SearchSensorsIsSentAndTheDataReadAgainOnlyWhenConfirmed(Buttons answer)
     {
-        Start();
+        StartOnline();
         var device = vm.Device;
         Popups.Answer(answer);
         Run(Commands.SearchSensors);
@@ -151,7 +139,7 @@ public class PelneLorCoreCommandsTests : IDisposable
     [InlineData(T_ManValMode.MV_YES, new[] { Buttons.BtnCancel }, 1, false)]
     public void ManualValueModeAsksThenWritesAndPollsItBack(T_ManValMode mode, Buttons[] answers, int questions, bool set)
     {
-        Start();
+        StartOnline();
         vm.Device.LocalData.ManValMode = mode;
         Popups.Answer(answers.Cast<object>().ToArray());
         Run(Commands.SetManVal);
@@ -165,7 +153,7 @@ public class PelneLorCoreCommandsTests : IDisposable
     [Fact]
     public void TestErrorShowsItsErrorAndUpdateItsNote()
     {
-        Start();
+        StartOnline();
         Run(Commands.TestError);
         Until(() => CountShown("Error: NoProtocol") == 1 && host.WaitOnline(0));
         Run(Commands.Update);
