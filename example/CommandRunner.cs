@@ -55,8 +55,8 @@ namespace Example
                     return false;
                 }
                 host.Popups.ClearAnswers();
-                var sent = written.Where((k, i) => device.Get(k.op, k.ix) != before[i]).Select(k => $"{k.op:X4}/{k.ix:X2}");
-                Console.WriteLine($"  written to the device: {string.Join(" ", sent)}");
+                var sent = written.Where((k, i) => device.Get(k.op, k.ix) != before[i]).Select(k => $"{k.op:X4}/{k.ix:X2}").ToList();
+                Console.WriteLine($"  written to the device: {(sent.Count > 0 ? string.Join(" ", sent) : "nothing")}");
                 PlayDevice();
                 var d = host.VM.Device.ReadData;
                 Console.WriteLine($"  device {d.SerialNumber}: {host.VM.DeviceStateInternal.LockState}, flags {host.VM.DeviceStateInternal.FlagsAsEnum}, manual value mode {d.ManValMode}");
