@@ -96,7 +96,7 @@ namespace Example
     /// <summary>
     /// Prints every message and answers as a user who takes the default button, or with the answers queued in
     /// <see cref="Answer"/>: a Buttons answers the next question, a string the next password dialog, a T_PswChng
-    /// the next password change dialog (its new password checked by ChangePasswordCommand.ValidatePsw).
+    /// the next password change dialog.
     /// </summary>
     public class ConsolePopupService : IPopupService
     {
@@ -156,8 +156,6 @@ namespace Example
             if (!Next(out T_PswChng c))
                 return Ask(caption, message);
             Print($"{caption}: {message} [old '{c.OldPsw}', new '{c.NewPsw}']");
-            if (!AppData.VM.Commands.ChangePassword.ValidatePsw(c.NewPsw))
-                return null;
             pswChange = c;
             return c.NewPsw;
         }

@@ -148,7 +148,7 @@ namespace PelneLor.Core.ViewModel
                 {
                     T_PswChng psdata = new T_PswChng();
                     var pdge = PopupService.ShowPasswordChangeDialog(oldPswSet ? CommonResources.Resx.TextRes.TbChangePassword : CommonResources.Resx.TextRes.TbSetPassword, oldPswSet ? CommonResources.Resx.TextRes.TbPswOff : String.Empty, oldPswSet, result.ErrorCodeAsInt == (int)ErrorsProf.ErrProfile.ERR_Psw, T_PswChng.MaxLength, ((T_PswChng)eaArgument)?.NewPsw.ToString(), ref psdata);
-                    if (pdge != null)
+                    if (pdge != null && ValidatePsw(psdata.NewPsw))
                     {
                         // The retype dialog is skipped when clearing, or when this entry already
                         // matched a retype earlier in the flow.
