@@ -15,22 +15,18 @@ using VM = PelneLor.Core.ViewModel.ViewModel;
 // Issue 6's offline jobs through the ViewModel of the example's host with no adapter: templates, device settings,
 // info views, converters.
 [Collection("ViewModel")]
-public class PelneLorCoreOfflineTests
+public class PelneLorCoreOfflineTests : ViewModelTests
 {
-    readonly ExampleHost host = new ExampleHost();
     readonly VM vm;
 
-    public PelneLorCoreOfflineTests() => vm = host.Start();
+    public PelneLorCoreOfflineTests() => vm = Start();
 
-    /// <summary>What the popups show while the action runs (the host's popups write to the console).</summary>
-    static string Shown(Action action)
+    /// <summary>What the popups show while the action runs.</summary>
+    string Shown(Action action)
     {
-        TextWriter console = Console.Out;
-        var shown = new StringWriter();
-        Console.SetOut(shown);
-        try { action(); }
-        finally { Console.SetOut(console); }
-        return shown.ToString();
+        host.Popups.Shown.Clear();
+        action();
+        return string.Join("\n", host.Popups.Shown);
     }
 
     static byte[] Config(DeviceData d) =>

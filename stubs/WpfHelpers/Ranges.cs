@@ -12,7 +12,6 @@ namespace Utils.Ranges
 {
     public class DoubleRange
     {
-        public DoubleRange(double min, double max) { Min = min; Max = max; }
         public double Min { get; set; }
         public double Max { get; set; }
     }
@@ -20,8 +19,9 @@ namespace Utils.Ranges
     /// <summary>Coerces values into a DoubleRange.</summary>
     public class DoubleRangeCoerce
     {
+        readonly DoubleRange Range;
+
         public DoubleRangeCoerce(DoubleRange range) { Range = range; }
-        public DoubleRange Range { get; set; }
         public double Coerce(double value) { global::Ranges.Limit(ref value, Range.Min, Range.Max); return value; }
     }
 }

@@ -50,8 +50,9 @@ namespace WPF_Helper
             public object result;
         }
 
+        readonly int Decimals;
+
         public DoubleToStringConverter(int decimals) { Decimals = decimals; }
-        public int Decimals { get; set; }
         public DoubleRangeCoerce DoubleRangeCoerce { get; set; }
         public event EventHandler<ConvertBackEventArgs> ConvertBackEvent;
 

@@ -122,7 +122,7 @@ namespace PelneLor.Core.ViewModel
 
         public override bool CanExecute(object parameter)
         {
-            // Disabled while the lock state reports no change, as well as when the device is
+            // Disabled while the device has no password (no lock), as well as when the device is
             // offline.
             return vm.DeviceStateInternal.LockState != T_LockState.nolock && this.CanExecuteOnlineCommand(vm);
         }

@@ -103,8 +103,8 @@ namespace PelneLor.Core.ViewModel
             Title = String.Format("Channel {0}", Channelnumber + 1);
 
             SourceOptions = new List<GenericTransmitterTypes.T_Source>();
-            // NotUsed comes first, then sources 1..n, one per measurand; with 3 measurands the
-            // options are NotUsed, 1, 2, 3.
+            // s_none comes first, then sources 1..n, one per measurand; with 3 measurands the
+            // options are s_none, 1, 2, 3.
             SourceOptions.Add(GenericTransmitterTypes.T_Source.s_none);
             for (int i = 0; i < Device.LocalData.Conf.Measurement.Measurands.Length; i++)
             {

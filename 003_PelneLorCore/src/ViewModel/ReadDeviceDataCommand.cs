@@ -289,7 +289,7 @@ namespace PelneLor.Core.ViewModel
                         error = prof.Get_0x0600_0x02(vm.Device.ReadData.DetailedInfo);
                     }
                     // The manual value mode is read only from profile capability 3 upward; older
-                    // devices keep meNoManVal.
+                    // devices keep MV_NO.
                     if (error.IsOk && vm.Target.ProfileCapability >= 3)
                     {
                         error = prof.Get_0x0500_0x08(out manValMode);
