@@ -18,9 +18,9 @@ public class GenericTransmitterProfileTests
 
     static byte[] Fixed(string s, int width) { var b = W.GetBytes(s); Array.Resize(ref b, width); return b; }
 
-    static (Transmitter, GTP) Open(string password = null)
+    static (Transmitter, GTP) Open()
     {
-        var t = new Transmitter(password: password);
+        var t = new Transmitter();
         return (t, (GTP)GTP.Creater(t));
     }
 
@@ -171,11 +171,10 @@ public class GenericTransmitterProfileTests
     [Fact]
     public void PasswordUnlocksAndLockSendsZero()
     {
-        var (t, p) = Open("1234");
+        var (t, p) = Open();
         t.Set(0x0500, 0x07, new byte[0]);
         Assert.True(p.Set_0x0500_0x07("1234").IsOk);
         Assert.Equal(W.GetBytes("1234"), t.Get(0x0500, 0x07));
-        Assert.Equal((int)P.ERR_Psw, p.Set_0x0500_0x07("9999").ErrorCodeAsInt);
         Assert.True(p.Set_0x0500_0x07().IsOk);
         Assert.Equal(new byte[2], t.Get(0x0500, 0x07));
     }

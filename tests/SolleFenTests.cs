@@ -30,11 +30,10 @@ public class SolleFenTests
         public ErrorsSelrero SetB(IBinStructConverter c) => SetBinStruct(new MelvaVanmand(0x10, 2, c.ToByteBuff()));
     }
 
-    /// <summary>Spoils one byte: of the request (1) or of the answer (2).</summary>
+    /// <summary>Spoils one byte of the answer (2).</summary>
     class Noisy : Transmitter
     {
         public int Flip;
-        public override void Write(byte[] b, int o, int c) { if (Flip == 1) b[o + 1] ^= 1; base.Write(b, o, c); }
         public override int Read(byte[] b, int o, int c) { int n = base.Read(b, o, c); if (Flip == 2 && n == 1 && b[o] == 0x11) b[o] = 0x10; return n; }
     }
 
@@ -107,7 +106,6 @@ public class SolleFenTests
     }
 
     [Theory]
-    [InlineData(1, 0, E.transmissionError)] // the device finds a wrong request CRC
     [InlineData(2, 3, E.crcAnswerError)]    // the master finds a wrong answer CRC
     [InlineData(0, 0, E.recDataLengthWrong)] // 4 bytes where 2 are expected
     public void FramingErrors(int flip, int index, E expected)

@@ -18,7 +18,7 @@ namespace BinStructHelperStandard
             Value = string.Empty;
         }
 
-        public int Length { get; }
+        readonly int Length;
         public string Value { get; set; }
         public int ByteBuffSize => Length;
 

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using BinStructHelperStandard;
+using GenericTransmitterProfile;
 using SolleFen;
 using C = SolleFen.MelvaVan.CtrlBytes;
 using E = SolleFen.ErrorsSelrero.ErrProt;
@@ -19,21 +20,18 @@ namespace TransmitterStandIn
     /// </summary>
     public class Transmitter : Stream
     {
-        public const int ERR_Psw = 0x16, ERR_SerNum = 0x17; // ErrorsProf.ErrProfile of the transmitter profile
-
         readonly Dictionary<(int, int), byte[]> objects = new Dictionary<(int, int), byte[]>();
         readonly Queue<byte> output = new Queue<byte>();
         ushort? addressCrc; // CRC of the last address frame for this device, the seed of the request after it
         byte[] pending;     // answer waiting for the next address poll
 
-        public Transmitter(byte address = (byte)MelvaVan.DeviceAddress.ForcedAddr, string password = null)
+        public Transmitter(string password = null)
         {
-            Address = address;
             Password = password;
         }
 
         /// <summary>Bus address (addressed mode).</summary>
-        public byte Address { get; set; }
+        public byte Address { get; } = (byte)MelvaVan.DeviceAddress.ForcedAddr;
         /// <summary>When set, a write of another password to (0x0500, 0x07) answers ERR_Psw.</summary>
         public string Password { get; set; }
         /// <summary>A silent device never answers.</summary>
@@ -102,11 +100,11 @@ namespace TransmitterStandIn
             {
                 // Serial number check: the answer carries the stored serial.
                 reply = Get(0x0300, 0x00) ?? reply;
-                if (!reply.SequenceEqual(data)) ee = ERR_SerNum;
+                if (!reply.SequenceEqual(data)) ee = (int)ErrorsProf.ErrProfile.ERR_SerNum;
             }
             else if (op == 0x0500 && ix == 0x07 && Password != null && data.Any(b => b != 0)
                 && !data.SequenceEqual(Encoding.GetEncoding(1252).GetBytes(Password)))
-                ee = ERR_Psw;
+                ee = (int)ErrorsProf.ErrProfile.ERR_Psw;
             if (ee == 0) objects[(op, ix)] = data;
             return Frame(answerCrc, C.Answer, reply, ee);
         }
