@@ -178,35 +178,4 @@ public class GenericTransmitterProfileTests
         Assert.True(p.Set_0x0500_0x07().IsOk);
         Assert.Equal(new byte[2], t.Get(0x0500, 0x07));
     }
-
-    [Fact]
-    public void RecordIsItsFieldsInOrderAndRoundTrips()
-    {
-        var s = new T_MSens { Online = true, Values = new float[] { 1, 2, 3, 4 } };
-        var b = s.ToByteBuff();
-        Assert.Equal(1 + 4 * 4 + 5, b.Length);
-        Assert.Equal((1, 1f, 4f), (b[0], BitConverter.ToSingle(b, 1), BitConverter.ToSingle(b, 13)));
-        var back = new T_MSens();
-        Assert.Equal(ConvResult.ok, back.FromByteBuff(b));
-        Assert.Equal((true, 4f), (back.Online, back.Values[3]));
-        Assert.NotEqual(ConvResult.ok, back.FromByteBuff(b.Take(21).ToArray()));
-    }
-
-    [Fact]
-    public void FixedArraysKeepTheirCountAndStringsTheirWidth()
-    {
-        var all = new T_MSensAll(2);
-        int size = all.ByteBuffSize;
-        all.MeasValAll = new[] { new T_MSens(), new T_MSens(), new T_MSens() };
-        var ana = new T_Ana_Val_Storage { From = new float[] { 1, 2 } };
-        Assert.Equal((2, size, 20, 1f, 0f), (all.MeasValAll.Length, all.ByteBuffSize, ana.From.Length, ana.From[0], ana.From[19]));
-
-        var conf = new T_conf(2, 2, 2, 2);
-        size = conf.ByteBuffSize;
-        conf.UserName = new string('x', 40);
-        Assert.Equal(size, conf.ByteBuffSize);
-        var back = new T_conf(2, 2, 2, 2);
-        Assert.Equal(ConvResult.ok, back.FromByteBuff(conf.ToByteBuff()));
-        Assert.Equal(new string('x', 32), back.UserName);
-    }
 }

@@ -1,4 +1,4 @@
-// Issue 5's jobs: the device commands of PelneLor.Core, each run as the view runs it (AppData.VM.Commands.X.Execute)
+// The device commands of PelneLor.Core, each run as the view runs it (AppData.VM.Commands.X.Execute)
 // on the example's online nLink-Analog stand-in, the popup answers queued in the example's popup service.
 using System;
 using System.Collections.Generic;

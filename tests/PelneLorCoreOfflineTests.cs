@@ -12,7 +12,7 @@ using static GenericTransmitterProfile.GenericTransmitterTypes;
 using static UtilsStandard.MeasSys;
 using VM = PelneLor.Core.ViewModel.ViewModel;
 
-// Issue 6's offline jobs through the ViewModel of the example's host with no adapter: templates, device settings,
+// The offline jobs through the ViewModel of the example's host with no adapter: templates, device settings,
 // info views, converters.
 [Collection("ViewModel")]
 public class PelneLorCoreOfflineTests : ViewModelTests
@@ -55,10 +55,10 @@ public class PelneLorCoreOfflineTests : ViewModelTests
     }
 
     [Theory]
-    [InlineData(DeviceType.nLinkAnalog, typeof(NLinkAnalog))]
-    [InlineData(DeviceType.QuantaDat, typeof(QuantaDat))]
-    [InlineData(DeviceType.QuantaDatRL, typeof(QuantaDatRL))]
-    public void SelectedDeviceTypeLoadsItsEmbeddedTemplate(DeviceType type, Type made)
+    [InlineData(DeviceType.nLinkAnalog, typeof(NLinkAnalog), false)]
+    [InlineData(DeviceType.QuantaDat, typeof(QuantaDat), false)]
+    [InlineData(DeviceType.QuantaDatRL, typeof(QuantaDatRL), true)]
+    public void SelectedDeviceTypeLoadsItsEmbeddedTemplate(DeviceType type, Type made, bool hasControlChannels)
     {
         Assert.Empty(Shown(() => vm.SelectedDeviceType = type));
         Assert.Equal(made, vm.Device.GetType());
@@ -66,6 +66,8 @@ public class PelneLorCoreOfflineTests : ViewModelTests
         fresh.InitLocalData();
         Assert.Equal(Config(fresh.LocalData), Config(vm.Device.LocalData));
         Assert.NotNull(vm.DeviceSettingsVM.MeasurementVM);
+        Assert.Equal(hasControlChannels, vm.DeviceSettingsVM.ControlRangeVM != null);
+        Assert.Equal(hasControlChannels, vm.DeviceSettingsVM.RelayOutputsVM != null);
         Assert.True(vm.Commands.SaveTemplate.CanExecute(null));
     }
 
@@ -104,7 +106,7 @@ public class PelneLorCoreOfflineTests : ViewModelTests
     {
         vm.SelectedDeviceType = DeviceType.QuantaDat;
         T_SlaveStat sensor = vm.Device.ReadData.SlaveStatesAll.SlaveStatAll[2];
-        sensor.SlaveStatCtrl.SensorType = T_SType.st_T___XX;
+        sensor.SlaveStatCtrl.SensorType = T_SType.st_HT__XX;
         sensor.Serialnumber = "S3";
         vm.Device.InitLocalData(vm.Device.LocalData);
         vm.DeviceSettingsVM = new DeviceSettingsViewModel(vm);

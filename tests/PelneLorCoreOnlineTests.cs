@@ -1,4 +1,4 @@
-// Issue 4's jobs through the ViewModel as the example (example/ExampleHost) joins it: adapter selection and the
+// The online jobs through the ViewModel as the example (example/ExampleHost) joins it: adapter selection and the
 // scan loop to Online, the Incompatible path, the Online poll, UsbAdaptersRefresh.
 // The ViewModel and AppData.VM are process-wide (the states of PelneLor.Core reach the ViewModel through
 // AppData.VM): every test class that starts a ViewModel derives from ViewModelTests and carries

@@ -39,7 +39,11 @@ namespace UserControlsLib
     }
     public static readonly DependencyProperty PlaySoundHandlerProperty = DependencyProperty.Register("PlaySoundHandler", typeof(Dictionary<InfoKind, PlaySoundDelagate>), typeof(PopupWindow));
 
-    public static readonly DependencyProperty PlaySoundEnabledProperty = DependencyProperty.Register("PlaySoundEnabled", typeof(bool?), typeof(PopupWindow));
+    /// <summary>
+    /// Registered with PopupProgressWindow as owner type although the property belongs to
+    /// PopupWindow.
+    /// </summary>
+    public static readonly DependencyProperty PlaySoundEnabledProperty = DependencyProperty.Register("PlaySoundEnabled", typeof(bool?), typeof(PopupProgressWindow));
     public bool? PlaySoundEnabled
     {
       get { return (bool?)GetValue(PlaySoundEnabledProperty); }

@@ -1,7 +1,6 @@
 using SolleFen;
 using PelneLor.Core.ViewModel;
 using System.Collections.Generic;
-using static SolleFen.MelvaVan.TSelreroMode;
 
 namespace PelneLor.Core.Data
 {

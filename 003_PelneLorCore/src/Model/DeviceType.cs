@@ -99,21 +99,20 @@ namespace PelneLor.Core.Model
         [XmlIgnore]
         public bool HasAnalogOutputs
         {
-            // Also true when the storage is null, because a null length compares unequal to 0.
-            get => LocalData.AnaValStorage?.AnaStorage.Length != 0;
+            get => (LocalData.AnaValStorage?.AnaStorage.Length ?? 0) != 0;
         }
         #endregion //Analog Output
 
         #region Manual Feedback Values
         public bool HasManualValues
         {
-            get => LocalData.ManValStorage?.ManStorage.Length != 0;
+            get => (LocalData.ManValStorage?.ManStorage.Length ?? 0) != 0;
         }
         #endregion //Manual Feedback Values
 
         public bool HasControlChannels
         {
-            get => LocalData.CtrlValStorage?.CtrlStorage.Length != 0;
+            get => (LocalData.CtrlValStorage?.CtrlStorage.Length ?? 0) != 0;
         }
 
         public string Name { get; set; }
@@ -186,8 +185,8 @@ namespace PelneLor.Core.Model
         {
             if (sensor == null) { return false; }
 
-            // Sensor types ordered at or above the T sensor type count as known.
-            return sensor.SlaveStatCtrl.SensorType >= GenericTransmitterProfile.GenericTransmitterTypes.T_SType.st_T___XX;
+            // Sensor types ordered at or above the first known type (HT) count as known.
+            return sensor.SlaveStatCtrl.SensorType >= GenericTransmitterProfile.GenericTransmitterTypes.T_SType.st_HT__XX;
         }
         #endregion //Methods
     }

@@ -1,6 +1,5 @@
 using CommonResources.Resx;
 using GenericTransmitterProfile;
-using static PelneLor.Core.HardwareAbstract;
 using System.Windows;
 using System.Windows.Input;
 

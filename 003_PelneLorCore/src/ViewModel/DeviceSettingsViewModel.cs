@@ -1,7 +1,6 @@
 using CommonResources.Resx;
 using GenericTransmitterProfile;
 using static GenericTransmitterProfile.GenericTransmitterTypes;
-using static PelneLor.Core.HardwareAbstract;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
