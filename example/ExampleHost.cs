@@ -123,8 +123,6 @@ namespace Example
             Console.WriteLine(text);
         }
 
-        /// <summary>What the user types into a password dialog (null: cancels).</summary>
-        public string Password { get; set; }
         /// <summary>The file the user picks in a file dialog (null: cancels).</summary>
         public string FileName { get; set; }
 
@@ -168,7 +166,7 @@ namespace Example
 
         string Ask(string caption, string message)
         {
-            var password = Next(out string p) ? p : Password;
+            Next(out string password); // none queued: null, the user cancels
             Print($"{caption}: {message} [{(password == null ? "cancel" : $"'{password}'")}]");
             return password;
         }
