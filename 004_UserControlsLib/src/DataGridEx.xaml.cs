@@ -23,6 +23,7 @@ namespace UserControlsLib {
       /// current ItemsSource. Sources without change notification never trigger the scroll.
       /// </summary>
       protected override void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue) {
+         base.OnItemsSourceChanged(oldValue, newValue);
          var na = newValue as INotifyCollectionChanged;
          var oa = oldValue as INotifyCollectionChanged;
          if (na != null)

@@ -54,7 +54,7 @@ namespace UserControlsLib
                     // The width is reset to NaN first so that the maximum reflects the natural
                     // widths and not an earlier equal width. Items that have not been laid out yet
                     // are measured so that their ActualWidth is not zero.
-                    double wMax = rbts.Max(x => { x.Width = double.NaN; if (x.ActualWidth == 0) { x.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity)); x.Arrange(new Rect(0, 0, DesiredSize.Width, DesiredSize.Height)); } return x.ActualWidth; });
+                    double wMax = rbts.Max(x => { x.Width = double.NaN; if (x.ActualWidth == 0) { x.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity)); x.Arrange(new Rect(0, 0, x.DesiredSize.Width, x.DesiredSize.Height)); } return x.ActualWidth; });
                     // False only resets the widths to automatic, and null leaves them untouched.
                     if (on == true)
                         foreach (Control bt in rbts)
@@ -166,6 +166,10 @@ namespace UserControlsLib
 
                     typ.GetProperty("Content").SetValue(bt, Value);
                     typ.GetProperty("Tag").SetValue(bt, Enum);
+                    // The new item shows the current Checked value as the Checked callback would;
+                    // this comes before the handlers are attached, so it does not write back.
+                    if (Checked != null)
+                        typ.GetProperty("IsChecked").SetValue(bt, typeof(T) == typeof(CheckBox) ? (Convert.ToUInt64(Enum) & Convert.ToUInt64(Checked)) == Convert.ToUInt64(Enum) : Convert.ToUInt64(Enum) == Convert.ToUInt64(Checked));
                     // Radio buttons report only Checked, because unchecking one happens when
                     // another is checked. Check boxes must also report Unchecked so that the
                     // combined value is rebuilt.
@@ -191,9 +195,6 @@ namespace UserControlsLib
                         b1.TargetNullValue = FindResource("CbDefaultStyle");
                         BindingOperations.SetBinding(bt2, FrameworkElement.StyleProperty, b1);
                     }
-                    // This is called before the new item is added to the panel, so it equalises
-                    // only the items added earlier.
-                    RbSetWidth(this.RbAutoWidth);
                     // Handlers receive the item before it is added to the panel and before its
                     // visibility binding is attached, so they can customise it first.
                     RbGenerated?.Invoke(this, new RbGeneratedEventArgs(bt, Enum as Enum));
@@ -211,6 +212,9 @@ namespace UserControlsLib
                     BindingOperations.SetBinding((UIElement)Convert.ChangeType(bt, typeof(T)), UIElement.VisibilityProperty, mb);
 
                     sp1.Children.Add(bt as UIElement);
+                    // This is called after the new item is added to the panel, so it equalises all
+                    // items added so far, the new one included.
+                    RbSetWidth(this.RbAutoWidth);
                 }
             }
         }
@@ -236,6 +240,10 @@ namespace UserControlsLib
                                 EnumVal |= Convert.ToUInt64(item.Tag);
                         }
                     }
+                    // An unchecked flag is cleared even where a checked composite flag holds its
+                    // bits, otherwise that composite would check it again.
+                    if (((CheckBox)sender).IsChecked != true)
+                        EnumVal &= ~Convert.ToUInt64(((CheckBox)sender).Tag);
                     // Combining the checked flags through ulong and parsing the decimal text back
                     // gives a value of EnumType. For example, checked flags 1 and 4 give 5, which
                     // parses to the combined enum value. With nothing checked it gives 0.

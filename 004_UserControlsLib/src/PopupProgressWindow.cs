@@ -111,7 +111,6 @@ namespace UserControlsLib
         };
         pb.SetBinding(ProgressBar.ValueProperty, new Binding("Value") { Source = this });
         ea.PopWindVm.MessageAsContent = pb;
-        ea.PopWindVm.ImageLeftContent = null;
         if (btnOkTextOverride != null)
         {
           ea.PopWindVm.BtnOkText = btnOkTextOverride;
@@ -132,9 +131,12 @@ namespace UserControlsLib
       };
 
       // Deferred so ShowMessage does not block on the modal ShowDialog inside ShowMessageDialog.
-      popWindow.Dispatcher.BeginInvoke(new Action(() =>
+      // A Close or a newer ShowMessage before it runs leaves this window unshown.
+      var pw = popWindow;
+      pw.Dispatcher.BeginInvoke(new Action(() =>
       {
-        popWindow.ShowMessageDialog(kind, msgButtons, defaultButton, caption, message);
+        if (popWindow == pw)
+          pw.ShowMessageDialog(kind, msgButtons, defaultButton, caption, message);
       }));
     }
 

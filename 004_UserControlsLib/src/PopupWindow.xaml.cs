@@ -161,13 +161,13 @@ namespace UserControlsLib
         // The editor shows the converted value; it is converted back to base only when the user
         // changed it, so an untouched value returns defaultValue exactly, without round-trip
         // error.
-        if (defaultValue != (double)newPopWindVm.AdditionalContentValue && convertUnitDelegate != null)
+        if (convertUnitDelegate != null && convertUnitDelegate.Invoke(defaultValue, false) != (double)newPopWindVm.AdditionalContentValue)
         {
           result = convertUnitDelegate.Invoke((double)newPopWindVm.AdditionalContentValue, true);
         }
         else
         {
-          result = (double)newPopWindVm.AdditionalContentValue;
+          result = convertUnitDelegate != null ? defaultValue : (double)newPopWindVm.AdditionalContentValue;
         }
       }
       return result;

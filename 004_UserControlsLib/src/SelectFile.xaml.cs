@@ -119,7 +119,7 @@ namespace UserControlsLib
             }
             // Raised after every dialog, whether it was accepted or not.
             FileDialogExecuted?.Invoke(this, new FileDialogExecutedEventArgs(fileDialogShowDialogResult));
-            OwnerWindow?.BringIntoView();
+            OwnerWindow?.Activate();
         }
 
         /// <summary>
