@@ -82,8 +82,10 @@ public class GenericTransmitterProfileTests
 
         var sensors = new T_SlaveStatAll(2);
         sensors.SlaveStatAll[1].Serialnumber = "S-2";
-        sensors.SlaveStatAll[1].SlaveStatCtrl.SensorType = T_SType.st_HT__XX;
-        Reads(t, 0x0600, 0x00, sensors, new T_SlaveStatAll(2), p.Get_0x0600_0x00);
+        sensors.SlaveStatAll[1].SlaveStatCtrl = new T_SlaveStatCtrl { SensorType = T_SType.st_HT__XX };
+        var read = new T_SlaveStatAll(2);
+        Reads(t, 0x0600, 0x00, sensors, read, p.Get_0x0600_0x00);
+        Assert.Equal(T_SType.st_HT__XX, read.SlaveStatAll[1].SlaveStatCtrl.SensorType);
         Reads(t, 0x0600, 0x02, Counting(new T_DetailedInfo(2, 2)), new T_DetailedInfo(2, 2), p.Get_0x0600_0x02);
         Reads(t, 0x0800, 0x00, Counting(new T_EEPStatus()), new T_EEPStatus(), p.Get_0x0800_0x00);
     }

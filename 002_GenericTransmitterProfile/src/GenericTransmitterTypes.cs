@@ -399,10 +399,10 @@ namespace GenericTransmitterProfile
                 this.absPressC = TypeHelper.RegNewProperty<Numeric<float>>("AbsPressC");
 
                 // Reserves
-                TypeHelper.RegNewProperty<NumericArray<byte>>(new NumericArray<byte>(6), "Reserve1");
+                this.reserve1 = TypeHelper.RegNewProperty<NumericArray<byte>>(new NumericArray<byte>(6), "Reserve1");
 
                 // Reserves
-                TypeHelper.RegNewProperty<NumericArray<byte>>(new NumericArray<byte>(4), "Reserve2");
+                this.reserve2 = TypeHelper.RegNewProperty<NumericArray<byte>>(new NumericArray<byte>(4), "Reserve2");
 
             } // constructor
 
@@ -851,14 +851,14 @@ namespace GenericTransmitterProfile
             {
                 // Registration order follows the record layout, so this reserve byte comes before
                 // ChLink.
-                TypeHelper.RegNewProperty<NumericArray<byte>>(
+                this.reserve1 = TypeHelper.RegNewProperty<NumericArray<byte>>(
                     new NumericArray<byte>(1), "Reserve1");
                 this.chLink = TypeHelper.RegNewProperty<Numeric<T_ChannelLink>>("ChLink");
                 this.delayOn = TypeHelper.RegNewProperty<Numeric<UInt16>>("DelayOn");
                 this.delayOff = TypeHelper.RegNewProperty<Numeric<UInt16>>("DelayOff");
-                TypeHelper.RegNewProperty<NumericArray<byte>>(
+                this.reserve2 = TypeHelper.RegNewProperty<NumericArray<byte>>(
                     new NumericArray<byte>(6), "Reserve2");
-                TypeHelper.RegNewProperty<NumericArray<byte>>(
+                this.reserve3 = TypeHelper.RegNewProperty<NumericArray<byte>>(
                     new NumericArray<byte>(4), "Reserve3");
 
             } // constructor
@@ -2106,7 +2106,7 @@ namespace GenericTransmitterProfile
             public T_SlaveStatCtrl SlaveStatCtrl
             {
                 get { return this.slaveStatCtrl; }
-                set { this.slaveStatCtrl = value; }
+                set { this.slaveStatCtrl = TypeHelper.ReRegProperty<T_SlaveStatCtrl>(this.slaveStatCtrl, value); }
             }
 
             public byte NonVolatileAddr
@@ -2211,7 +2211,7 @@ namespace GenericTransmitterProfile
             public T_optionalProperties OptProps
             {
                 get { return this.optProps; }
-                set { this.optProps = value; }
+                set { this.optProps = TypeHelper.ReRegProperty<T_optionalProperties>(this.optProps, value); }
             }
 
         } // T_SlaveStat
@@ -3076,13 +3076,13 @@ namespace GenericTransmitterProfile
             public T_bfInfoRel Relon
             {
                 get { return this.relon; }
-                set { this.relon = value; }
+                set { this.relon = TypeHelper.ReRegProperty<T_bfInfoRel>(this.relon, value); }
             }
 
             public T_bfInfoRel Delayed
             {
                 get { return this.delayed; }
-                set { this.delayed = value; }
+                set { this.delayed = TypeHelper.ReRegProperty<T_bfInfoRel>(this.delayed, value); }
             }
         }
 
@@ -3197,7 +3197,7 @@ namespace GenericTransmitterProfile
             public T_bfInfoCtrl CtrlOn
             {
                 get { return this.ctrlOn; }
-                set { this.ctrlOn = value; }
+                set { this.ctrlOn = TypeHelper.ReRegProperty<T_bfInfoCtrl>(this.ctrlOn, value); }
             }
         }
 
@@ -3214,7 +3214,7 @@ namespace GenericTransmitterProfile
             public T_bfInfoRange RangeOn
             {
                 get { return this.rangeOn; }
-                set { this.rangeOn = value; }
+                set { this.rangeOn = TypeHelper.ReRegProperty<T_bfInfoRange>(this.rangeOn, value); }
             }
         }
 
@@ -3284,7 +3284,7 @@ namespace GenericTransmitterProfile
             public T_bfInfoOvr OverrideOn
             {
                 get { return this.overrideOn; }
-                set { this.overrideOn = value; }
+                set { this.overrideOn = TypeHelper.ReRegProperty<T_bfInfoOvr>(this.overrideOn, value); }
             }
         }
 
@@ -3339,7 +3339,7 @@ namespace GenericTransmitterProfile
             public T_bfInfoVal ValSens
             {
                 get { return this.valSens; }
-                set { this.valSens = value; }
+                set { this.valSens = TypeHelper.ReRegProperty<T_bfInfoVal>(this.valSens, value); }
             }
         }
 
@@ -3440,13 +3440,13 @@ namespace GenericTransmitterProfile
             public BinStructArray<T_bfInfoChannelKonfErr> KonfErrorChannel
             {
                 get { return this.konfErrorChannel; }
-                set { this.konfErrorChannel = value; }
+                set { this.konfErrorChannel = TypeHelper.ReRegProperty<BinStructArray<T_bfInfoChannelKonfErr>>(this.konfErrorChannel, value); }
             }
 
             public BinStructArray<T_bfInfoRelayKonfErr> KonfErrorRelay
             {
                 get { return this.konfErrorRelay; }
-                set { this.konfErrorRelay = value; }
+                set { this.konfErrorRelay = TypeHelper.ReRegProperty<BinStructArray<T_bfInfoRelayKonfErr>>(this.konfErrorRelay, value); }
             }
         } // T_InfoErrors
 
@@ -3488,12 +3488,12 @@ namespace GenericTransmitterProfile
             public Numeric<SByte> InfoSubsCount
             {
                 get { return infoSubsCount; }
-                set { infoSubsCount = value; }
+                set { infoSubsCount = TypeHelper.ReRegProperty<Numeric<SByte>>(infoSubsCount, value); }
             }
             public Numeric<T_Icontype> Icontype
             {
                 get { return icontype; }
-                set { icontype = value; }
+                set { icontype = TypeHelper.ReRegProperty<Numeric<T_Icontype>>(icontype, value); }
             }
         }
 
@@ -3525,43 +3525,43 @@ namespace GenericTransmitterProfile
             public BinStructArray<T_Info> Infos
             {
                 get { return this.infos; }
-                set { this.infos = value; }
+                set { this.infos = TypeHelper.ReRegProperty<BinStructArray<T_Info>>(this.infos, value); }
             }
 
             public T_InfoOverride Overrides
             {
                 get { return this.overrides; }
-                set { this.overrides = value; }
+                set { this.overrides = TypeHelper.ReRegProperty<T_InfoOverride>(this.overrides, value); }
             }
 
             public T_InfoCtrl Ctrls
             {
                 get { return this.ctrls; }
-                set { this.ctrls = value; }
+                set { this.ctrls = TypeHelper.ReRegProperty<T_InfoCtrl>(this.ctrls, value); }
             }
 
             public T_InfoRng Ranges
             {
                 get { return this.ranges; }
-                set { this.ranges = value; }
+                set { this.ranges = TypeHelper.ReRegProperty<T_InfoRng>(this.ranges, value); }
             }
 
             public T_InfoRelays Relays
             {
                 get { return this.relays; }
-                set { this.relays = value; }
+                set { this.relays = TypeHelper.ReRegProperty<T_InfoRelays>(this.relays, value); }
             }
 
             public T_InfoErrors Errors
             {
                 get { return this.errors; }
-                set { this.errors = value; }
+                set { this.errors = TypeHelper.ReRegProperty<T_InfoErrors>(this.errors, value); }
             }
 
             public T_InfoValSens Val
             {
                 get { return this.val; }
-                set { this.val = value; }
+                set { this.val = TypeHelper.ReRegProperty<T_InfoValSens>(this.val, value); }
             }
 
         } // T_detailedInfo
