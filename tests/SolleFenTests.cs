@@ -30,11 +30,18 @@ public class SolleFenTests
         public ErrorsSelrero SetB(IBinStructConverter c) => SetBinStruct(new MelvaVanmand(0x10, 2, c.ToByteBuff()));
     }
 
-    /// <summary>Spoils one byte of the answer (2).</summary>
+    /// <summary>Spoils one byte of the answer (2); sends one Busy byte ahead of its reply to the first frame that starts with BusyAfter.</summary>
     class Noisy : Transmitter
     {
         public int Flip;
-        public override int Read(byte[] b, int o, int c) { int n = base.Read(b, o, c); if (Flip == 2 && n == 1 && b[o] == 0x11) b[o] = 0x10; return n; }
+        public byte BusyAfter;
+        bool busy;
+        public override void Write(byte[] b, int o, int c) { base.Write(b, o, c); if (c > 0 && b[o] == BusyAfter) { BusyAfter = 0; busy = true; } }
+        public override int Read(byte[] b, int o, int c)
+        {
+            if (busy && Length > 0) { busy = false; b[o] = (byte)MelvaVan.CtrlBytes.Busy; return 1; }
+            int n = base.Read(b, o, c); if (Flip == 2 && n == 1 && b[o] == 0x11) b[o] = 0x10; return n;
+        }
     }
 
     static Transmitter Objects(Transmitter t)
@@ -75,6 +82,22 @@ public class SolleFenTests
         Assert.Equal(expected == Compatibility.Compatible, d.IsCompatible);
     }
 
+    [Fact]
+    public void ScanStopsWhenTheRequiredCapabilityIsNotRead()
+    {
+        var t = new Noisy { Flip = 2 }; // spoils the answer 0x11 of the required capability
+        t.Set(1, 0, W.GetBytes("NT-100\0"));
+        t.Set(1, 1, W.GetBytes("V1.02"));
+        t.Set(1, 2, G.ToByteArray());
+        t.Set(2, 0, BitConverter.GetBytes((ushort)3));
+        t.Set(2, 1, new byte[] { 0x11, 0 });
+        var d = new Device(t, new List<SupportedDevice> { new SupportedDevice(G, null, 3, 0x11, null) });
+        d.SetScanForDevice();
+        d.State.Run();
+        Assert.Equal(E.crcAnswerError, d.LasteErr.AsErrProt);
+        Assert.Null(d.IsCompatible);
+    }
+
     [Theory]
     [InlineData(M.Selrero)]
     [InlineData(M.SelreroB_V2_Pseudo)]
@@ -87,6 +110,11 @@ public class SolleFenTests
         Assert.Equal(new byte[] { 0xFF, 0xF6, 0xF5, 0xF0 }, t.Get(0x10, 0));
         Assert.True(m.GetNumeric(0x10, 0, out uint u).IsOk);
         Assert.Equal(0xF0F5F6FFu, u);
+        // a command sent again carries its data again
+        var c = new MelvaVanmand(0x10, 0, new byte[] { 1, 2, 3, 4 });
+        Assert.True(m.SendReqCmd(c, true).IsOk);
+        Assert.True(m.SendReqCmd(c, true).IsOk);
+        Assert.Equal(new byte[] { 1, 2, 3, 4 }, t.Get(0x10, 0));
         Assert.True(m.SetS("Größe").IsOk);
         Assert.Equal(W.GetBytes("Größe\0\0\0"), t.Get(0x10, 1));
         Assert.True(m.GetS(out var s).IsOk);
@@ -116,6 +144,17 @@ public class SolleFenTests
         var r = m.GetNumeric(0x10, index, out ushort _);
         Assert.Equal(expected, r.AsErrProt);
         Assert.False(r.IsObjectNotAvailable);
+    }
+
+    [Theory]
+    [InlineData(M.Selrero, 0xF1)]            // direct mode: a Busy ahead of the answer is passed over
+    [InlineData(M.SelreroB_V2_Pseudo, 0xFD)] // addressed mode: a Busy while the answer is cleared asks for another clear
+    public void BusyByteIsPassedOver(M mode, int after)
+    {
+        var t = (Noisy)Objects(new Noisy { BusyAfter = (byte)after });
+        var m = new Master(t, mode) { AnswerTimeout = 500 };
+        Assert.True(m.GetNumeric(0x10, 3, out ushort v).IsOk);
+        Assert.Equal(0x11, v);
     }
 
     [Fact]

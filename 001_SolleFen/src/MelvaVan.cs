@@ -49,7 +49,7 @@ namespace SolleFen
         private ManualResetEvent _EventReceiveOn;
         /// <summary>
         /// Bytes that can only come from the device. The first one seen marks the end of the echoed
-        /// request bytes.
+        /// request bytes; in direct mode Busy and NoFrame are passed over instead.
         /// </summary>
         public static readonly System.Collections.ObjectModel.ReadOnlyCollection<CtrlBytes> NoEchoBytes = new System.Collections.ObjectModel.ReadOnlyCollection<CtrlBytes>(new CtrlBytes[] {
             CtrlBytes.Answer,
@@ -338,9 +338,10 @@ namespace SolleFen
                     FromSlave fs;
                     lastParseError = ParseData(rcvByte, out fs, answerTimeout, sizeIn, ref selreroBStat, crcStartValPreset);
 
-                    // Codes above 255 are local protocol errors. Frames that arrive in the middle
-                    // of an addressing exchange are not published as events or as answers.
-                    if ((lastParseError.ErrorCodeAsInt > 255) || (selreroBStat != TSelreroBPseudoStat.Idle && selreroBStat != TSelreroBPseudoStat.CmdRequestAnswerReceived))
+                    // Codes above 255 are local protocol errors, and a lone Busy brings no frame.
+                    // Frames that arrive in the middle of an addressing exchange are not published
+                    // as events or as answers.
+                    if (fs == null || (lastParseError.ErrorCodeAsInt > 255) || (selreroBStat != TSelreroBPseudoStat.Idle && selreroBStat != TSelreroBPseudoStat.CmdRequestAnswerReceived))
                     {
                         //do nothing
                     }
@@ -818,8 +819,8 @@ namespace SolleFen
                     b = bIn;
                     // Reads the next byte ahead, while still processing the current one. This
                     // look-ahead stops at the last CRC byte unless that byte is an escape prefix,
-                    // so the read never blocks for a byte that will not come. Busy and NoFrame are
-                    // single-byte frames and also end the read-ahead.
+                    // so the read never blocks for a byte that will not come. In the addressed mode
+                    // Busy and NoFrame are single-byte frames and also end the read-ahead.
                     if (state < NprEntryStat.NPR_DS_CRC_1 || b == (byte)CtrlBytes.NextInCtrlRange)
                     {
                         switch (b)
@@ -827,7 +828,7 @@ namespace SolleFen
                             case (byte)CtrlBytes.Busy:
                             case (byte)CtrlBytes.NoFrame:
                                 {
-                                    //nothing to do
+                                    if (selreroMode == TSelreroMode.Selrero) goto default;
                                 }
                                 break;
                             default:
@@ -845,13 +846,14 @@ namespace SolleFen
                                 break;
                         }
                     }
-                    if (parseData && NoEchoBytes.Contains((CtrlBytes)b))
+                    if (parseData && NoEchoBytes.Contains((CtrlBytes)b) && !(selreroMode == TSelreroMode.Selrero && (b == (byte)CtrlBytes.Busy || b == (byte)CtrlBytes.NoFrame)))
                     {   //no Echo
                         parseData = false;
                         // The first no-echo byte marks where the device's own frame starts; bytes
                         // seen before it are treated as the echo of what was sent and are not
-                        // parsed. Answers in the addressed mode start their CRC from the preset
-                        // value, while events always start from zero.
+                        // parsed, and in direct mode so are Busy and NoFrame. Answers in the
+                        // addressed mode start their CRC from the preset value, while events
+                        // always start from zero.
                         if (crcStartValPreset != null && b != (byte)CtrlBytes.Event)
                             crcCalc = crcStartValPreset.Value;
                     }
@@ -1046,7 +1048,7 @@ namespace SolleFen
                                                         // transaction is not at an addressing stage. Frames
                                                         // that belong to addressing are not limited by
                                                         // sizeIn.
-                                                        if ((selreroBStat == TSelreroBPseudoStat.Idle || selreroBStat == TSelreroBPseudoStat.AdressedAndReady) && fs.dd.Length > Math.Abs(sizeIn))
+                                                        if ((selreroBStat == TSelreroBPseudoStat.Idle || selreroBStat == TSelreroBPseudoStat.CmdRequestAnswerReceived) && fs.dd.Length > Math.Abs(sizeIn))
                                                         {
                                                             e = new ErrorsSelrero(ErrorsSelrero.ErrProt.recDataLengthWrong);
                                                         }
@@ -1095,7 +1097,7 @@ namespace SolleFen
 
                 }
             }
-            if (e.IsOk)
+            if (e.IsOk && fs != null)
             {
                 if (selreroBStat == TSelreroBPseudoStat.Idle || selreroBStat == TSelreroBPseudoStat.CmdRequestAnswerReceived)
                 {
@@ -1369,7 +1371,7 @@ namespace SolleFen
             // The device is expected to answer with up to 6 bytes. Any answer other than the fixed
             // text "95168" counts as answerWrong.
             ersult = SendReqCmd(new MelvaVanmand(0, 0), true, out var fs, -6);
-            if (ersult.IsOk && Conv.StringFromByteArr(fs.dd.GetBuffer(), 0xFF, fEncoding).CompareTo("95168") != 0)
+            if (ersult.IsOk && Conv.StringFromByteArr(fs.dd.ToArray(), 0xFF, fEncoding).CompareTo("95168") != 0)
             {
                 ersult = new ErrorsSelrero(ErrorsSelrero.ErrProt.answerWrong);
             }

@@ -20,8 +20,8 @@ namespace SolleFen {
             byte[] _retBuff;
             if (DD != null)  {
                 _retBuff =  new byte[DD.Length];
-                // Reads from the current position, so after a first call the stream is at its end
-                // and later calls return zeros.
+                // Reads from the start, so later calls return the same data.
+                DD.Position = 0;
                 DD.Read(_retBuff, 0, (int)DD.Length);
             } else
                 _retBuff = new byte[0];

@@ -57,7 +57,7 @@ namespace SolleFen
 			if (target.LasteErr.IsOk)
 			{
 				ushort reqMCap;
-				target.Profile.GetReqMCap(out reqMCap);
+				target.LasteErr = target.Profile.GetReqMCap(out reqMCap);
 				target.RequiredCapability = reqMCap;
 			}
 
