@@ -102,6 +102,13 @@ public class PelneLorCoreOfflineTests : ViewModelTests
     }
 
     [Fact]
+    public void ADeviceWithoutAnalogOutputsHasOneControlRangeChannelPerControlChannel()
+    {
+        var device = new DeviceBase { LocalData = new DeviceData(2, 0, 2, 2, 2, 2) };
+        Assert.Equal(2, new ControlRangeViewModel(device).CtrlRngChannels.Count);
+    }
+
+    [Fact]
     public void SensorAssignmentMovesAKnownSensorToTheChosenPoint()
     {
         vm.SelectedDeviceType = DeviceType.QuantaDat;
@@ -197,5 +204,6 @@ public class PelneLorCoreOfflineTests : ViewModelTests
         sensors[1].SlaveStatCtrl.SensorType = T_SType.st_Unknown;
         var serial = new SensorSerialConverter();
         Assert.Equal(("4711", "unknown", "none", "none"), (serial.Convert(sensors[0], null, null, null), serial.Convert(sensors[1], null, null, null), serial.Convert(sensors[2], null, null, null), serial.Convert("", null, null, null)));
+        Assert.Equal("S3", serial.Convert("S3", null, null, null));
     }
 }

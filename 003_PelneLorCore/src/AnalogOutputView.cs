@@ -74,7 +74,7 @@ namespace PelneLor.Core
 					result += ", ";
 				}
 
-				object[] attrs = fieldInfo.GetCustomAttributes(false);
+				object[] attrs = fieldInfo?.GetCustomAttributes(false) ?? new object[0];
 
 				if (attrs.Length == 0)
 				{
@@ -168,8 +168,9 @@ namespace PelneLor.Core
   
 
     /// <summary>
-    /// Accepts either a string or a T_SlaveStat; an empty string gives "none", and a non-string
-    /// makes the string cast throw, which is swallowed so the slave state checks run.
+    /// Accepts either a string or a T_SlaveStat; an empty string gives "none", any other string is
+    /// shown as it is, and a non-string makes the string cast throw, which is swallowed so the
+    /// slave state checks run.
     /// </summary>
     public class SensorSerialConverter : IValueConverter
     {
@@ -178,6 +179,7 @@ namespace PelneLor.Core
             try
             {
                 if (String.IsNullOrEmpty((string)value)) { return "none"; }
+                return value;
             }
             catch(Exception)
             {}

@@ -201,9 +201,9 @@ namespace PelneLor.Core.Data
                 Conf.Analout.Ch[i].Onfail = 1.0f;
             }
 
-            // AnaValStorage is null when analogChannels is zero, so this loop throws in that case;
-            // the control loop uses a null check instead.
-            for (int i = 0; i < AnaValStorage.AnaStorage.Length; i++)
+            // AnaValStorage is null when analogChannels is zero; like the control loop, this loop
+            // then does nothing.
+            for (int i = 0; i < AnaValStorage?.AnaStorage.Length; i++)
             {
                 float[] from = new float[AnaValStorage.AnaStorage[i].From.Length];
                 float[] to = new float[AnaValStorage.AnaStorage[i].To.Length];

@@ -106,7 +106,7 @@ namespace PelneLor.Core.Model
             hasPoint = s.IndexOf('.') >= 0;
             // If every decimal was trimmed, no point is left, so the extra character allowed for
             // it is taken back.
-            if (!hasPoint && (nkstellen > 0))
+            if (!hasPoint && (i > stellen))
                 i--;
 
             // Still too long with no decimals left: the whole field becomes stellen dashes and no
@@ -706,7 +706,7 @@ namespace PelneLor.Core.Model
                 else if (((Subinfo == 0) || ((Subinfo == 1) && (SubInfoCount >= 2)) && b0_1) && b0_0)
                 {
 
-                    sb1[0] = TXT_INFOTITLES[SubInfoCount == 0 ? 0 : Subinfo].PadRight(20, ' ');
+                    sb1[0] = TXT_INFOTITLES[0].PadRight(20, ' ');
                     sb1[line++] = TXT_INFOTEXTDEC[5];
                     line++;
                     T_ManValMode sss = Device.ReadData.ManValMode;

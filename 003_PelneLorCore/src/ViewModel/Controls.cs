@@ -120,9 +120,8 @@ namespace PelneLor.Core.ViewModel
             Description = "Defines the Values of the control and range channels and the relays behaviour";
 
             CtrlRngChannels = new List<ControlRangeChannelViewModel>();
-            // One channel per analog output channel, so the control channel count follows the
-            // analog output count.
-            for (int i = 0; i < Device.LocalData.Conf.Analout.Ch.Length; i++)
+            // One channel per control channel that has storage.
+            for (int i = 0; i < Device.LocalData.CtrlValStorage.CtrlStorage.Length; i++)
             {
                 this.CtrlRngChannels.Add(new ControlRangeChannelViewModel(Device, i));
             }
