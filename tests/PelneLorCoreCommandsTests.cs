@@ -2,6 +2,7 @@
 // on the example's online nLink-Analog stand-in, the popup answers queued in the example's popup service.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -19,7 +20,7 @@ public class PelneLorCoreCommandsTests : ViewModelTests
 {
     const T_DeviceStateEnum Started = T_DeviceStateEnum.sensorPowered | T_DeviceStateEnum.SensorStartupFinished,
         PswSet = Started | T_DeviceStateEnum.devicePasswordSet, Locked = PswSet | T_DeviceStateEnum.deviceLocked;
-    NLinkAnalogStandIn t;
+    Failing t;
     ViewModel vm;
     List<string> states = new List<string>();
 
@@ -28,7 +29,7 @@ public class PelneLorCoreCommandsTests : ViewModelTests
 
     void StartOnline(T_DeviceStateEnum flags = Started, string password = null)
     {
-        t = new NLinkAnalogStandIn { Password = password };
+        t = new Failing { Password = password };
         t.Set(0x0600, 1, BitConverter.GetBytes((ushort)flags));
         vm = Start(("USB-1", t));
         Assert.True(host.WaitOnline(Timeout));
@@ -47,6 +48,28 @@ public class PelneLorCoreCommandsTests : ViewModelTests
         command.Execute(parameter);
     }
     static T_PswChng Psw(byte[] b) { var p = new T_PswChng(); p.FromByteBuff(b); return p; }
+    CommandBase Command(string name) => (CommandBase)typeof(Commands).GetProperty(name).GetValue(Commands);
+
+    /// <summary>
+    /// The stand-in on an adapter that fails: reading the answer to a request for <see cref="Throw"/> throws, and a
+    /// request that holds <see cref="Spoil"/> arrives with a wrong CRC (the device answers transmissionError).
+    /// </summary>
+    class Failing : NLinkAnalogStandIn
+    {
+        public (int, int) Throw = (-1, -1);
+        public string Spoil;
+        bool throwing;
+
+        public override void Write(byte[] b, int o, int c)
+        {
+            var f = b.Skip(o).Take(c).ToArray();
+            throwing = c > 3 && (f[1] | f[2] << 8, (int)f[3]) == Throw;
+            if (Spoil != null && Encoding.ASCII.GetString(f).Contains(Spoil)) f[c - 1] ^= 1;
+            base.Write(f, 0, c);
+        }
+
+        public override int Read(byte[] b, int o, int c) => throwing ? throw new IOException("The adapter is gone.") : base.Read(b, o, c);
+    }
 
     [Theory]
     [InlineData(false, Buttons.BtnYes, false, false)] // AutoRead, Yes: the device's data are taken over
@@ -158,5 +181,56 @@ public class PelneLorCoreCommandsTests : ViewModelTests
         Until(() => CountShown("Error: NoProtocol") == 1 && host.WaitOnline(0));
         Run(Commands.Update);
         Assert.Equal(1, CountShown("This function is not implemented yet."));
+    }
+
+    [Theory]
+    [InlineData(nameof(Commands.LockUnlock), 0x0500, 7, 1)]
+    [InlineData(nameof(Commands.ChangePassword), 0x0500, 6, 1)]
+    [InlineData(nameof(Commands.WriteDeviceData), 0x0500, 0, 1)]
+    [InlineData(nameof(Commands.SearchSensors), 0x0500, 3, 1)]
+    [InlineData(nameof(Commands.SetManVal), 0x0500, 0, 1)]
+    [InlineData(nameof(Commands.ReadDeviceData), 0x0700, 3, 0)] // a failed read shows nothing and keeps the model
+    public void CommunicationFailureEndsTheCommand(string name, int opcode, int index, int shown)
+    {
+        StartOnline(PswSet, "abc12");
+        var device = vm.Device;
+        t.Throw = (opcode, index);
+        if (name == nameof(Commands.SearchSensors)) Popups.Answer(Buttons.BtnOk);
+        else Popups.Answer(new T_PswChng { OldPsw = "abc12", NewPsw = "abc13" }, "abc13");
+        var command = Command(name);
+        Assert.True(command.CanExecute(null));
+        host.Hal.ViewContext.Post(_ => command.Execute(null), null); // as the view runs it, on its thread
+        Until(() => { lock (states) return states.Contains("Busy") && host.WaitOnline(0) && !vm.IsBusy && CountShown("The adapter is gone.") == shown; });
+        Assert.Equal((false, false, false, false), (Commands.ReadDeviceData.ReadingDeviceData, Commands.WriteDeviceData.WritingDeviceData,
+            Commands.ChangePassword.ChangingPassword, Commands.SearchSensors.SearchingSensors));
+        Assert.Same(device, vm.Device);
+    }
+
+    [Theory]
+    [InlineData(nameof(Commands.SetManVal))]
+    [InlineData(nameof(Commands.WriteDeviceData))]
+    public void RetriedPasswordRefusedForAnotherReasonEndsTheRetries(string name)
+    {
+        StartOnline(Locked, "abc12");
+        t.Spoil = "abc12";
+        Popups.Answer("abc12");
+        Run(Command(name), name == nameof(Commands.SetManVal) ? "wrong" : new List<object> { "wrong" });
+        Until(() => CountShown("Error: ") > 0);
+        Thread.Sleep(500);
+        t.Spoil = null;
+        Until(() => host.WaitOnline(0));
+        Assert.Equal((1, 1), (CountShown("Error: "), CountShown(TextRes.TbPasswordProt)));
+    }
+
+    [Fact]
+    public void FirstReadThatFindsNoDeviceModelEndsAndTheScanGoesOn()
+    {
+        t = new Failing();
+        t.Set(0x0300, 1, new byte[0]); // no member serial number
+        vm = Start(("USB-1", t));
+        vm.Target.StateChanged += (s, e) => { lock (states) states.Add(e.NewState.GetType().Name); };
+        Until(() => { lock (states) return states.Contains("Busy") && !Commands.ReadDeviceData.ReadingDeviceData; });
+        t.Set(0x0300, 1, new byte[] { 0 });
+        Assert.True(host.WaitOnline(Timeout));
     }
 }

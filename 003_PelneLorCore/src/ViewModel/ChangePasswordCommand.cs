@@ -89,32 +89,39 @@ namespace PelneLor.Core.ViewModel
                 // operation that was already busy stays busy.
                 bool busyBeforeNovaxAccess = vm.IsBusy;
                 vm.IsBusy = true;
-                ErrorsSelrero result = null;
-                List<object> returnList = new List<object>();
-                bool oldPswSet = false;
-                GenericTransmitterProfile.GenericTransmitterProfile tp = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
-                // Only a T_PswChng argument reaches the device; any other argument, including
-                // null, just reports an OK result so the completed handler opens the dialog.
-                if (ea.Argument?.GetType() == typeof(T_PswChng))
+                try
                 {
-                    // Captured before the write, so the success text can tell a first set from a
-                    // change even after the device flag has flipped.
-                    oldPswSet = vm.DeviceStateInternal.B05_devicePasswordSet;
-                    result = tp.Set_0x0500_0x06((T_PswChng)ea.Argument);
-                    ea.Result = result;
+                    ErrorsSelrero result = null;
+                    List<object> returnList = new List<object>();
+                    bool oldPswSet = false;
+                    GenericTransmitterProfile.GenericTransmitterProfile tp = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
+                    // Only a T_PswChng argument reaches the device; any other argument, including
+                    // null, just reports an OK result so the completed handler opens the dialog.
+                    if (ea.Argument?.GetType() == typeof(T_PswChng))
+                    {
+                        // Captured before the write, so the success text can tell a first set from a
+                        // change even after the device flag has flipped.
+                        oldPswSet = vm.DeviceStateInternal.B05_devicePasswordSet;
+                        result = tp.Set_0x0500_0x06((T_PswChng)ea.Argument);
+                        ea.Result = result;
+                    }
+                    else
+                    {
+                        oldPswSet = vm.DeviceStateInternal.B05_devicePasswordSet;
+                        result = new ErrorsSelrero();
+                    }
+                    // The completed handler reads this list by position: 0 is the result, 1 the old
+                    // password flag, 2 the original argument; keep the order in step.
+                    returnList.Add(result);
+                    returnList.Add(oldPswSet);
+                    returnList.Add(ea.Argument);
+                    ea.Result = returnList;
                 }
-                else
+                finally
                 {
-                    oldPswSet = vm.DeviceStateInternal.B05_devicePasswordSet;
-                    result = new ErrorsSelrero();
+                    // Restored even when the device call throws.
+                    vm.IsBusy = busyBeforeNovaxAccess;
                 }
-                // The completed handler reads this list by position: 0 is the result, 1 the old
-                // password flag, 2 the original argument; keep the order in step.
-                returnList.Add(result);
-                returnList.Add(oldPswSet);
-                returnList.Add(ea.Argument);
-                ea.Result = returnList;
-                vm.IsBusy = busyBeforeNovaxAccess;
             };
             bwChangePassword.RunWorkerCompleted += (se, ea) =>
             {
@@ -123,6 +130,12 @@ namespace PelneLor.Core.ViewModel
                 ChangingPassword = false;
                 ((NovaxTarget)vm.Target).ClrBusy();
                 PopupService.DismissIndicatorAsync();
+                // A device call that threw leaves no result: the exception is shown instead.
+                if (ea.Error != null)
+                {
+                    PopupService.ShowSimplePopup(ea.Error.ToString());
+                    return;
+                }
 
                 var tp = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
                 ErrorsSelrero result = (ErrorsSelrero)((List<object>)ea.Result)[0];

@@ -173,16 +173,22 @@ namespace PelneLor.Core.ViewModel
 						bool lastIsBusy = vm.IsBusy;
 						vm.IsBusy = true;
 
-						GenericTransmitterProfile.GenericTransmitterProfile device = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
-						vm.DeviceCommunicationState = DeviceCommunicationState.searchingSensors;
-						var errors = device.Set_0x0500_0x03(true);
+						try
+						{
+							GenericTransmitterProfile.GenericTransmitterProfile device = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
+							vm.DeviceCommunicationState = DeviceCommunicationState.searchingSensors;
+							var errors = device.Set_0x0500_0x03(true);
 
-						var retList = new List<Object>();
-						retList.Add(errors);
+							var retList = new List<Object>();
+							retList.Add(errors);
 						
-						vm.IsBusy = lastIsBusy;
-
-						return retList;
+							return retList;
+						}
+						finally
+						{
+							// Restored even when the device call throws.
+							vm.IsBusy = lastIsBusy;
+						}
 					});
 
 					//Clear the busy TargetState
@@ -213,13 +219,16 @@ namespace PelneLor.Core.ViewModel
 						}
 					}	
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
 					//Make shure the search is aborted in case of an problem
 					//Clear the busy TargetState
+					SearchingSensors = false;
 					((NovaxTarget)vm.Target).ClrBusy();
 					//Dismiss the indicator popup
 					HardwareAbstract.PopupService.DismissIndicatorAsync();
+					vm.DeviceCommunicationState = DeviceCommunicationState.idle;
+					HardwareAbstract.PopupService.ShowSimplePopup(ex.ToString());
 				}
 			}
         }
@@ -292,40 +301,46 @@ namespace PelneLor.Core.ViewModel
 						bool lastIsBusy = vm.IsBusy;
 						vm.IsBusy = true;
 
-						ErrorsSelrero error = new ErrorsSelrero();
-						GenericTransmitterProfile.GenericTransmitterProfile device = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
-
-						// The password is sent first; without one the error stays at its default,
-						// assumed to be OK, and the sequence goes on.
-						if ((parameter != null) && (parameter.GetType() == typeof(string)))
+						try
 						{
-							//check password
-							error = device.Set_0x0500_0x07((string)parameter);
-						}
+							ErrorsSelrero error = new ErrorsSelrero();
+							GenericTransmitterProfile.GenericTransmitterProfile device = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
 
-						if (error.IsOk)
+							// The password is sent first; without one the error stays at its default,
+							// assumed to be OK, and the sequence goes on.
+							if ((parameter != null) && (parameter.GetType() == typeof(string)))
+							{
+								//check password
+								error = device.Set_0x0500_0x07((string)parameter);
+							}
+
+							if (error.IsOk)
+							{
+								retry = false;
+
+								string lastReceivedDeviceId;
+								// The device is addressed by the serial number from the last read
+								// before the mode is written.
+								error = device.Set_0x0500_0x00(vm.Device.ReadData.SerialNumber, out lastReceivedDeviceId);
+							}
+
+							// Each step runs only if the one before it succeeded, so the first failure
+							// is the one reported.
+							if (error.IsOk)
+							{
+								error = device.Set_0x0500_0x08(vm.Device.LocalData.ManValMode);
+							}
+
+							var retList = new List<Object>();
+							retList.Add(error);
+
+							return retList;
+						}
+						finally
 						{
-							retry = false;
-
-							string lastReceivedDeviceId;
-							// The device is addressed by the serial number from the last read
-							// before the mode is written.
-							error = device.Set_0x0500_0x00(vm.Device.ReadData.SerialNumber, out lastReceivedDeviceId);
+							// Restored even when the device call throws.
+							vm.IsBusy = lastIsBusy;
 						}
-
-						// Each step runs only if the one before it succeeded, so the first failure
-						// is the one reported.
-						if (error.IsOk)
-						{
-							error = device.Set_0x0500_0x08(vm.Device.LocalData.ManValMode);
-						}
-
-						var retList = new List<Object>();
-						retList.Add(error);
-						
-						vm.IsBusy = lastIsBusy;
-
-						return retList;
 					});
 
 					((NovaxTarget)vm.Target).ClrBusy();
@@ -356,6 +371,7 @@ namespace PelneLor.Core.ViewModel
 							//show command error information
 							else
 							{
+								retry = false;
 								HardwareAbstract.PopupService.ShowNovaxError((ErrorsSelrero)value);
 							}
 						}
@@ -365,15 +381,16 @@ namespace PelneLor.Core.ViewModel
 					if (retry)
 					{
 						// Recursive retry with the entered password; it repeats until the device
-						// accepts it or the user cancels.
+						// accepts it, refuses it for another reason or the user cancels.
 						Execute(psw);
 					}
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
 					//Make shure the command is aborted in case of an problem
 					((NovaxTarget)vm.Target).ClrBusy();
 					HardwareAbstract.PopupService.DismissIndicatorAsync();
+					HardwareAbstract.PopupService.ShowSimplePopup(ex.ToString());
 				}
 			}
 		}

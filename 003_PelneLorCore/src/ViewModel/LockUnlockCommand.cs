@@ -34,47 +34,60 @@ namespace PelneLor.Core.ViewModel
             {
                 bool busyBeforeNovaxAccess = vm.IsBusy;
                 vm.IsBusy = true;
-                ErrorsSelrero result = null;
-                List<object> returnList = new List<object>();
-                bool oldPswSet = false;
-                GenericTransmitterProfile.GenericTransmitterProfile tp = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
-                // A string argument is a password typed by the user and is sent to unlock the
-                // device.
-                if (ea.Argument?.GetType() == typeof(string))
+                try
                 {
-                    result = tp.Set_0x0500_0x07((string)ea.Argument);
-                    if (result.IsOk)
+                    ErrorsSelrero result = null;
+                    List<object> returnList = new List<object>();
+                    bool oldPswSet = false;
+                    GenericTransmitterProfile.GenericTransmitterProfile tp = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
+                    // A string argument is a password typed by the user and is sent to unlock the
+                    // device.
+                    if (ea.Argument?.GetType() == typeof(string))
                     {
-                        // Cleared only on success; on failure it stays set so the next dialog
-                        // warns about the wrong password.
-                        retry = false;
-                    }
-                    ea.Result = result;
-                }
-                else
-                {
-                    oldPswSet = vm.DeviceStateInternal.B05_devicePasswordSet;
-                    // An unlocked device gets the call without a password; a locked one skips the
-                    // device and reports OK so the dialog opens.
-                    if (!vm.DeviceStateInternal.B06_deviceLocked)
-                    {
-                        result = tp.Set_0x0500_0x07();
+                        result = tp.Set_0x0500_0x07((string)ea.Argument);
+                        if (result.IsOk)
+                        {
+                            // Cleared only on success; on failure it stays set so the next dialog
+                            // warns about the wrong password.
+                            retry = false;
+                        }
+                        ea.Result = result;
                     }
                     else
                     {
-                        result = new ErrorsSelrero();
+                        oldPswSet = vm.DeviceStateInternal.B05_devicePasswordSet;
+                        // An unlocked device gets the call without a password; a locked one skips the
+                        // device and reports OK so the dialog opens.
+                        if (!vm.DeviceStateInternal.B06_deviceLocked)
+                        {
+                            result = tp.Set_0x0500_0x07();
+                        }
+                        else
+                        {
+                            result = new ErrorsSelrero();
+                        }
                     }
+                    returnList.Add(result);
+                    returnList.Add(oldPswSet);
+                    returnList.Add(ea.Argument);
+                    ea.Result = returnList;
                 }
-                returnList.Add(result);
-                returnList.Add(oldPswSet);
-                returnList.Add(ea.Argument);
-                ea.Result = returnList;
-                vm.IsBusy = busyBeforeNovaxAccess;
+                finally
+                {
+                    // Restored even when the device call throws.
+                    vm.IsBusy = busyBeforeNovaxAccess;
+                }
             };
             bwLockUnlock.RunWorkerCompleted += (se, ea) =>
             {
                 PopupService.DismissIndicatorAsync();
                 ((NovaxTarget)vm.Target).ClrBusy();
+                // A device call that threw leaves no result: the exception is shown instead.
+                if (ea.Error != null)
+                {
+                    PopupService.ShowSimplePopup(ea.Error.ToString());
+                    return;
+                }
                 var tp = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
                 ErrorsSelrero result = (ErrorsSelrero)((List<object>)ea.Result)[0];
                 bool oldPswSet = (bool)((List<object>)ea.Result)[1];

@@ -36,35 +36,43 @@ namespace PelneLor.Core.ViewModel
                 }
                 bool busyBeforeNovaxAccess = vm.IsBusy;
                 vm.IsBusy = true;
-                var returnList = new List<object>();
-                ErrorsSelrero retVal = null;
-                DeviceBase newDevice = null;
-                if (ReadDataFromDevice(out retVal, out newDevice, keepOldLocalData))
+                try
                 {
-                    if (retVal != null)
+                    var returnList = new List<object>();
+                    ErrorsSelrero retVal = null;
+                    DeviceBase newDevice = null;
+                    if (ReadDataFromDevice(out retVal, out newDevice, keepOldLocalData))
                     {
-                        returnList.Add(retVal);
+                        if (retVal != null)
+                        {
+                            returnList.Add(retVal);
+                        }
+                        if (newDevice != null)
+                        {
+                            returnList.Add(newDevice);
+                        }
                     }
-                    if (newDevice != null)
+                    else
                     {
-                        returnList.Add(newDevice);
+                        // A false marks a read that found no device model; the completed handler ends
+                        // the busy state and shows nothing.
+                        returnList.Add(false);
                     }
+                    ea.Result = returnList;
                 }
-                else
+                finally
                 {
-                    // A false marks a read that found no device model; the completed handler skips
-                    // it and shows nothing.
-                    returnList.Add(false);
+                    // Restored even when the device call throws.
+                    vm.IsBusy = busyBeforeNovaxAccess;
                 }
-                ea.Result = returnList;
-                vm.IsBusy = busyBeforeNovaxAccess;
             };
             bwReadDeviceData.RunWorkerCompleted += (se, ea) =>
             {
                 PopupService.DismissIndicatorAsync();
 
                 DeviceBase devToWrite = null;
-                foreach (var elem in (ea.Result as List<object>))
+                // A read that threw leaves no result and ends as one that found no device model.
+                foreach (var elem in (ea.Error == null ? ea.Result as List<object> : new List<object> { false }))
                 {
                     // ErrorsProf results are cast as ErrorsSelrero here, so that cast has to stay
                     // valid for them.
@@ -163,6 +171,9 @@ namespace PelneLor.Core.ViewModel
                     if (elem.GetType() == typeof(bool))
                     {
                         // Read-Versuch crashed
+                        vm.DeviceCommunicationState = DeviceCommunicationState.idle;
+                        ReadingDeviceData = false;
+                        ((NovaxTarget)vm.Target).ClrBusy();
                         continue;
                     }
                 }
@@ -350,6 +361,12 @@ namespace PelneLor.Core.ViewModel
                     newDevice = null;
                     return false;
                 }
+            }
+            catch (Exception)
+            {
+                // A read that throws restores the previous model too.
+                vm.Device = oldDevice;
+                throw;
             }
             finally
             {

@@ -411,10 +411,10 @@ namespace PelneLor.Core.ViewModel
         {
             if (Target != null && this != null)
             {
-                // A run starts when the worker is idle and scanning, or whenever the target is
-                // online or incompatible; the && binds only to the scan test.
-                if (bwCommunicate.IsBusy == false && SelreroDevice.IsState(Target, typeof(ScanForDevice)) ||
-                    SelreroDevice.IsState(Target, typeof(NovaxTarget.Online)) || SelreroDevice.IsState(Target, typeof(NovaxTarget.Incompatible)))
+                // A run starts when the worker is idle and the target is scanning, online or
+                // incompatible.
+                if (bwCommunicate.IsBusy == false && (SelreroDevice.IsState(Target, typeof(ScanForDevice)) ||
+                    SelreroDevice.IsState(Target, typeof(NovaxTarget.Online)) || SelreroDevice.IsState(Target, typeof(NovaxTarget.Incompatible))))
                 {
                     bwCommunicate.RunWorkerAsync();
                 }

@@ -33,83 +33,90 @@ namespace PelneLor.Core.ViewModel
             {
                 bool busyBeforeNovaxAccess = vm.IsBusy;
                 vm.IsBusy = true;
-                // Starts as OK so the chain below runs when no password is supplied.
-                ErrorsSelrero error = new SolleFen.ErrorsSelrero();
-                GenericTransmitterProfile.GenericTransmitterProfile tp = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
-                var returnList = new List<object>();
-                vm.DeviceCommunicationState = DeviceCommunicationState.writingEEpromStart;
-                // Passwort mitsenden wenn nötig
-                if (ea.Argument != null)
+                try
                 {
-                    // The argument is the list built in the completed handler; any string in it is
-                    // a password, which unlocks the device before anything is written.
-                    foreach (var elem in (ea.Argument as List<object>))
+                    // Starts as OK so the chain below runs when no password is supplied.
+                    ErrorsSelrero error = new SolleFen.ErrorsSelrero();
+                    GenericTransmitterProfile.GenericTransmitterProfile tp = (GenericTransmitterProfile.GenericTransmitterProfile)vm.Target.Profile;
+                    var returnList = new List<object>();
+                    vm.DeviceCommunicationState = DeviceCommunicationState.writingEEpromStart;
+                    // Passwort mitsenden wenn nötig
+                    if (ea.Argument != null)
                     {
-                        if (elem != null && elem.GetType() == typeof(string))
+                        // The argument is the list built in the completed handler; any string in it is
+                        // a password, which unlocks the device before anything is written.
+                        foreach (var elem in (ea.Argument as List<object>))
                         {
-                            error = tp.Set_0x0500_0x07((string)elem);
+                            if (elem != null && elem.GetType() == typeof(string))
+                            {
+                                error = tp.Set_0x0500_0x07((string)elem);
+                            }
                         }
                     }
-                }
-                // Each step runs only if all earlier ones succeeded, so the first error is the one
-                // reported.
-                if (error.IsOk)
-                {
-                    retry = false;
-                    error = tp.Set_0x0500_0x00(vm.Device.ReadData.SerialNumber, out string serialOut); // save unitname
-                }
-                if (error.IsOk)
-                {
-                    // The no-init flag is set before the data blocks are written; a successful
-                    // read clears it again.
-                    error = ((MelvaVan)tp).SetFlagNoInit(true);
-                }
-                // Missing value blocks are skipped, but the progress state still changes only for
-                // blocks that exist.
-                if (vm.Device.LocalData.AnaValStorage != null)
-                {
-                    vm.DeviceCommunicationState = DeviceCommunicationState.writingAnalogValues;
+                    // Each step runs only if all earlier ones succeeded, so the first error is the one
+                    // reported.
                     if (error.IsOk)
                     {
-                        error = tp.Set_0x0700_0x00(vm.Device.LocalData.AnaValStorage);
+                        retry = false;
+                        error = tp.Set_0x0500_0x00(vm.Device.ReadData.SerialNumber, out string serialOut); // save unitname
                     }
-                }
-                if (vm.Device.LocalData.ManValStorage != null)
-                {
-                    vm.DeviceCommunicationState = DeviceCommunicationState.writingManualValues;
                     if (error.IsOk)
                     {
-                        error = tp.Set_0x0700_0x01(vm.Device.LocalData.ManValStorage);
+                        // The no-init flag is set before the data blocks are written; a successful
+                        // read clears it again.
+                        error = ((MelvaVan)tp).SetFlagNoInit(true);
                     }
-                }
-                if (vm.Device.LocalData.CtrlValStorage != null)
-                {
-                    vm.DeviceCommunicationState = DeviceCommunicationState.writingControlValues;
+                    // Missing value blocks are skipped, but the progress state still changes only for
+                    // blocks that exist.
+                    if (vm.Device.LocalData.AnaValStorage != null)
+                    {
+                        vm.DeviceCommunicationState = DeviceCommunicationState.writingAnalogValues;
+                        if (error.IsOk)
+                        {
+                            error = tp.Set_0x0700_0x00(vm.Device.LocalData.AnaValStorage);
+                        }
+                    }
+                    if (vm.Device.LocalData.ManValStorage != null)
+                    {
+                        vm.DeviceCommunicationState = DeviceCommunicationState.writingManualValues;
+                        if (error.IsOk)
+                        {
+                            error = tp.Set_0x0700_0x01(vm.Device.LocalData.ManValStorage);
+                        }
+                    }
+                    if (vm.Device.LocalData.CtrlValStorage != null)
+                    {
+                        vm.DeviceCommunicationState = DeviceCommunicationState.writingControlValues;
+                        if (error.IsOk)
+                        {
+                            error = tp.Set_0x0700_0x02(vm.Device.LocalData.CtrlValStorage); ;
+                        }
+                    }
+                    vm.DeviceCommunicationState = DeviceCommunicationState.writingConfiguration;
                     if (error.IsOk)
                     {
-                        error = tp.Set_0x0700_0x02(vm.Device.LocalData.CtrlValStorage); ;
+                        error = tp.Set_0x0700_0x03(vm.Device.LocalData.Conf);
                     }
-                }
-                vm.DeviceCommunicationState = DeviceCommunicationState.writingConfiguration;
-                if (error.IsOk)
-                {
-                    error = tp.Set_0x0700_0x03(vm.Device.LocalData.Conf);
-                }
-                if (error.IsOk)
-                {
-                    error = tp.Set_0x0500_0x02(vm.Device.LocalData.SlaveStatesAll);
-                }
-                vm.DeviceCommunicationState = DeviceCommunicationState.writingEEpromFinalize;
-                if (error.IsOk)
-                {
-                    // Last step: stamps the write with the current time and the hardware id, only
-                    // after every block went through.
-                    error = tp.Set_0x0500_0x01(new T_DATIM(DateTime.Now), vm.Hal.Id);
-                }
+                    if (error.IsOk)
+                    {
+                        error = tp.Set_0x0500_0x02(vm.Device.LocalData.SlaveStatesAll);
+                    }
+                    vm.DeviceCommunicationState = DeviceCommunicationState.writingEEpromFinalize;
+                    if (error.IsOk)
+                    {
+                        // Last step: stamps the write with the current time and the hardware id, only
+                        // after every block went through.
+                        error = tp.Set_0x0500_0x01(new T_DATIM(DateTime.Now), vm.Hal.Id);
+                    }
 
-                returnList.Add(error);
-                ea.Result = returnList;
-                vm.IsBusy = busyBeforeNovaxAccess;
+                    returnList.Add(error);
+                    ea.Result = returnList;
+                }
+                finally
+                {
+                    // Restored even when the device call throws.
+                    vm.IsBusy = busyBeforeNovaxAccess;
+                }
             };
             bwWriteDeviceData.RunWorkerCompleted += (se, ea) =>
             {
@@ -121,25 +128,36 @@ namespace PelneLor.Core.ViewModel
                 vm.RaiseAllPropertiesChanged();
                 PopupService.DismissIndicatorAsync();
 
-                foreach (var elem in (ea.Result as List<object>))
+                // A write that threw ends the flow: the exception is shown and the busy state
+                // released below.
+                if (ea.Error != null)
                 {
-                    // A password-state refusal asks for the password instead of showing an error;
-                    // retry stays true only if the user entered one.
-                    if (elem.GetType() == typeof(ErrorsSelrero) && !((ErrorsSelrero)elem).IsOk)
+                    retry = false;
+                    PopupService.ShowSimplePopup(ea.Error.ToString());
+                }
+                else
+                {
+                    foreach (var elem in (ea.Result as List<object>))
                     {
-                        if (((ErrorsSelrero)elem).ErrorCodeAsInt == (int)ErrorsProf.ErrProfile.ERR_Psw)
+                        // A password-state refusal asks for the password instead of showing an error;
+                        // retry stays true only if the user entered one.
+                        if (elem.GetType() == typeof(ErrorsSelrero) && !((ErrorsSelrero)elem).IsOk)
                         {
-                            pswInput = PopupService.ShowUnlockDialog(string.Empty, CommonResources.Resx.TextRes.TbPasswordProt, T_PswChng.MaxLength, (retry) ? CommonResources.Resx.TextRes.TbWrongPassword : null).Result;
-                            retry = (pswInput != null);
+                            if (((ErrorsSelrero)elem).ErrorCodeAsInt == (int)ErrorsProf.ErrProfile.ERR_Psw)
+                            {
+                                pswInput = PopupService.ShowUnlockDialog(string.Empty, CommonResources.Resx.TextRes.TbPasswordProt, T_PswChng.MaxLength, (retry) ? CommonResources.Resx.TextRes.TbWrongPassword : null).Result;
+                                retry = (pswInput != null);
+                            }
+                            else
+                            {
+                                retry = false;
+                                PopupService.ShowNovaxError(((ErrorsSelrero)elem));
+                            }
                         }
-                        else
+                        if (elem.GetType() == typeof(bool))
                         {
-                            PopupService.ShowNovaxError(((ErrorsSelrero)elem));
+                            list.Add(elem);
                         }
-                    }
-                    if (elem.GetType() == typeof(bool))
-                    {
-                        list.Add(elem);
                     }
                 }
                 // While retrying, the busy state and WritingDeviceData stay set for the next
