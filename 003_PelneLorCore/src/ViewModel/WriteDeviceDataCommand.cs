@@ -135,29 +135,26 @@ namespace PelneLor.Core.ViewModel
                     retry = false;
                     PopupService.ShowSimplePopup(ea.Error.ToString());
                 }
-                else
+                foreach (var elem in (ea.Error == null ? ea.Result as List<object> : new List<object>()))
                 {
-                    foreach (var elem in (ea.Result as List<object>))
+                    // A password-state refusal asks for the password instead of showing an error;
+                    // retry stays true only if the user entered one.
+                    if (elem.GetType() == typeof(ErrorsSelrero) && !((ErrorsSelrero)elem).IsOk)
                     {
-                        // A password-state refusal asks for the password instead of showing an error;
-                        // retry stays true only if the user entered one.
-                        if (elem.GetType() == typeof(ErrorsSelrero) && !((ErrorsSelrero)elem).IsOk)
+                        if (((ErrorsSelrero)elem).ErrorCodeAsInt == (int)ErrorsProf.ErrProfile.ERR_Psw)
                         {
-                            if (((ErrorsSelrero)elem).ErrorCodeAsInt == (int)ErrorsProf.ErrProfile.ERR_Psw)
-                            {
-                                pswInput = PopupService.ShowUnlockDialog(string.Empty, CommonResources.Resx.TextRes.TbPasswordProt, T_PswChng.MaxLength, (retry) ? CommonResources.Resx.TextRes.TbWrongPassword : null).Result;
-                                retry = (pswInput != null);
-                            }
-                            else
-                            {
-                                retry = false;
-                                PopupService.ShowNovaxError(((ErrorsSelrero)elem));
-                            }
+                            pswInput = PopupService.ShowUnlockDialog(string.Empty, CommonResources.Resx.TextRes.TbPasswordProt, T_PswChng.MaxLength, (retry) ? CommonResources.Resx.TextRes.TbWrongPassword : null).Result;
+                            retry = (pswInput != null);
                         }
-                        if (elem.GetType() == typeof(bool))
+                        else
                         {
-                            list.Add(elem);
+                            retry = false;
+                            PopupService.ShowNovaxError(((ErrorsSelrero)elem));
                         }
+                    }
+                    if (elem.GetType() == typeof(bool))
+                    {
+                        list.Add(elem);
                     }
                 }
                 // While retrying, the busy state and WritingDeviceData stay set for the next
